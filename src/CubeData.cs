@@ -11,6 +11,19 @@ namespace Pritalor
 {
 	class CubeData
 	{
+		// キューブのアクション（CubeInfo.SetCubeAction）
+		public const int CUBE_ACTION_NORMAL = 0;			// 通常
+		public const int CUBE_ACTION_NORMAL_GY = 1;			// 色が変わる
+		public const int CUBE_ACTION_BLACK_GY = 2;			// 黒からグレーに戻る
+		public const int CUBE_ACTION_GY_BLACK = 3;			// スキルキューブになる
+		public const int CUBE_ACTION_CHANGE = 4;			// 番号が変わる
+		public const int CUBE_ACTION_CHANGE_NEXT = 5;		// 番号が次へ（マルチを右回転）
+		public const int CUBE_ACTION_CHANGE_BACK = 6;		// 番号が前へ（マルチを左回転）
+		public const int CUBE_ACTION_EXP = 7;				// 破壊
+		public const int CUBE_ACTION_NEXT_SELECT = 8;		// 空きマスで次のキューブを待つ
+		public const int CUBE_ACTION_NEXT_SELECT_LOOP = 9;	// 次のキューブを出す
+		public const int CUBE_ACTION_INIT = 10;				// 新しいキューブが現れる
+
 		public PritalorCube pritalorCube = null;
 		public PritalorPlayer pritalorPlayer = null;
 		public TextureInfo	expTexture = null;

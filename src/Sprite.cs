@@ -18,6 +18,11 @@ namespace Pritalor
 		/// removes it.
 		/// </summary>
 		public const uint VISIBLE =	0x00000002;	// 描画ON
+		// 使い方ごとの名前
+		public const uint STATUS_CURRENT =	VISIBLE;			// 持ち主のまま表示/非表示
+		public const uint STATUS_USE =		ACTIVE;				// プールから使用中
+		public const uint STATUS_DISP =		ACTIVE | VISIBLE;	// 使用中で表示、クリアで解放
+		public const uint STATUS_DISPLAY =	ACTIVE | VISIBLE;	// 同上
 
 		// アニメ種別
 		public const int ANIME_STOP =	0;

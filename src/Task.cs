@@ -21,6 +21,8 @@ public class Task {
 	public const int		HIGH = 0x00000000;
 	public const int		LOW = 0x10000000;
 
+	public const int		INIT = 0;
+
 	public const int		TASK_PAUSE = 0x70000000;
 	public const int		TASK_SLEEP = 0x70000001;
 
