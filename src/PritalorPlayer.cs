@@ -48,6 +48,7 @@ namespace Pritalor
 		private const int SCORE_SPECIAL = 10000;			// スキルキューブのボーナス
 		private const int SCORE_ALL_DELETE = 100000;		// 全消しボーナス
 		private const int DANGER_BLACK = 48;				// これ以上黒いとピンチ
+		private const int NO_END_INFO = InfoDisplay.NO_INFO;	// バナーなしで終わる（やめた、リプレイを止めた）
 
 		// level, cubes cleared for the next level, cubes cleared between special cubes (0 none),
 		// a multi cube within this many new cubes after each refill (0 none), seconds between black cubes (0 none)
@@ -443,6 +444,9 @@ namespace Pritalor
 				}
 			}
 			if (count > 0) {
+				// A special cube's sweep marks more cubes than its square counts.
+				count = pritalorCube.CountNewMarkCubeType(PuzzleScene.CUBE_TYPE_NORMAL) + pritalorCube.CountNewMarkCubeType(1)
+					+ pritalorCube.CountNewMarkCubeType(PuzzleScene.CUBE_TYPE_SKILL);
 				comboCount++;
 				if (comboCount > comboMax) comboMax = comboCount;
 				int score = count * SCORE_CUBE * comboCount;
@@ -485,8 +489,6 @@ namespace Pritalor
 				infoDisplay.SetInfo(InfoDisplay.INFO_LEVEL_UP, 0, new Vector2(0.0f, 0.4f));
 			}
 		}
-
-		private const int NO_END_INFO = InfoDisplay.NO_INFO;
 
 		/// <summary>
 		/// Ends the round with its banner. A round that ends by its rules leaves its figures for
