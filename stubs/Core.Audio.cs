@@ -5,19 +5,17 @@ using System.IO;
 
 namespace Sce.PlayStation.Core.Audio
 {
-	public class Sound : IDisposable
+	/// <summary>
+	/// A sound or music file, opened once to check it is there.
+	/// </summary>
+	public abstract class AudioFile : IDisposable
 	{
 		internal string FileName;
 
-		public Sound(string filename)
+		protected AudioFile(string filename)
 		{
 			File.OpenRead(filename).Dispose();
 			FileName = filename;
-		}
-
-		public SoundPlayer CreatePlayer()
-		{
-			return new SoundPlayer(this);
 		}
 
 		public void Dispose()
@@ -25,22 +23,25 @@ namespace Sce.PlayStation.Core.Audio
 		}
 	}
 
-	public class SoundPlayer : IDisposable
+	/// <summary>
+	/// Keeps play state, volume and loop; Play prints what it plays.
+	/// </summary>
+	public abstract class AudioPlayer : IDisposable
 	{
-		Sound sound;
+		string playing;
+		internal bool Playing;
 		public float Volume = 1.0f;
 		public bool Loop;
-		internal bool Playing;
 
-		internal SoundPlayer(Sound sound)
+		protected AudioPlayer(string playing)
 		{
-			this.sound = sound;
+			this.playing = playing;
 		}
 
 		public void Play()
 		{
 			Playing = true;
-			Console.WriteLine("sound: " + sound.FileName);
+			Console.WriteLine(playing);
 		}
 
 		public void Stop()
@@ -54,47 +55,41 @@ namespace Sce.PlayStation.Core.Audio
 		}
 	}
 
-	public class Bgm : IDisposable
+	public class Sound : AudioFile
 	{
-		internal string FileName;
-
-		public Bgm(string filename)
+		public Sound(string filename) : base(filename)
 		{
-			File.OpenRead(filename).Dispose();
-			FileName = filename;
+		}
+
+		public SoundPlayer CreatePlayer()
+		{
+			return new SoundPlayer(this);
+		}
+	}
+
+	public class SoundPlayer : AudioPlayer
+	{
+		internal SoundPlayer(Sound sound) : base("sound: " + sound.FileName)
+		{
+		}
+	}
+
+	public class Bgm : AudioFile
+	{
+		public Bgm(string filename) : base(filename)
+		{
 		}
 
 		public BgmPlayer CreatePlayer()
 		{
 			return new BgmPlayer(this);
 		}
-
-		public void Dispose()
-		{
-		}
 	}
 
-	public class BgmPlayer : IDisposable
+	public class BgmPlayer : AudioPlayer
 	{
-		Bgm bgm;
-		public float Volume = 1.0f;
-		public bool Loop;
-		internal bool Playing;
-
-		internal BgmPlayer(Bgm bgm)
+		internal BgmPlayer(Bgm bgm) : base("music: " + bgm.FileName)
 		{
-			this.bgm = bgm;
-		}
-
-		public void Play()
-		{
-			Playing = true;
-			Console.WriteLine("music: " + bgm.FileName);
-		}
-
-		public void Stop()
-		{
-			Playing = false;
 		}
 
 		public void Pause()
@@ -105,11 +100,6 @@ namespace Sce.PlayStation.Core.Audio
 		public void Resume()
 		{
 			Playing = true;
-		}
-
-		public void Dispose()
-		{
-			Stop();
 		}
 	}
 }

@@ -5,7 +5,7 @@ using Sce.PlayStation.Core.Input;
 
 namespace Sce.PlayStation.Core.Environment
 {
-	public enum GamePadButtonMeaning { CircleIsEnter, CrossIsEnter }
+	public enum GamePadButtonMeaning { CircleIsEnter }
 
 	public static class SystemParameters
 	{

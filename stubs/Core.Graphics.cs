@@ -7,7 +7,7 @@ using Sce.PlayStation.Core.Imaging;
 
 namespace Sce.PlayStation.Core.Graphics
 {
-	public enum BlendFuncMode { Add, Subtract, ReverseSubtract }
+	public enum BlendFuncMode { Add }
 
 	public enum BlendFuncFactor
 	{
@@ -17,9 +17,9 @@ namespace Sce.PlayStation.Core.Graphics
 
 	public struct BlendFunc
 	{
-		public BlendFuncMode Mode;
-		public BlendFuncFactor SrcFactor;
-		public BlendFuncFactor DstFactor;
+		BlendFuncMode Mode;
+		BlendFuncFactor SrcFactor;
+		BlendFuncFactor DstFactor;
 
 		public BlendFunc(BlendFuncMode mode, BlendFuncFactor src, BlendFuncFactor dst)
 		{

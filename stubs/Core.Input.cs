@@ -111,8 +111,6 @@ namespace Sce.PlayStation.Core.Input
 
 	public struct TouchData
 	{
-		public float X;
-		public float Y;
 	}
 
 	public static class Touch

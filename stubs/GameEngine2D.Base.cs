@@ -64,8 +64,8 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 
 	public struct BlendMode
 	{
-		public bool Enabled;
-		public BlendFunc BlendFunc;
+		bool Enabled;
+		BlendFunc BlendFunc;
 
 		public BlendMode(bool enabled, BlendFunc blendFunc)
 		{

@@ -144,8 +144,8 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 
 	public class Camera2D
 	{
-		public float Height;
-		public Vector2 Center;
+		float Height;
+		Vector2 Center;
 
 		public void SetViewFromViewport()
 		{

@@ -7,7 +7,7 @@ using Sce.PlayStation.Core.Input;
 
 namespace Sce.PlayStation.HighLevel.UI
 {
-	public enum MessageDialogStyle { Ok, OkCancel }
+	public enum MessageDialogStyle { Ok }
 
 	public class MessageDialogButtonEventArgs : EventArgs
 	{
