@@ -16,7 +16,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 	{
 		public Vector2 Position;
 		public Vector2 Scale = new Vector2(1.0f, 1.0f);
-		public float Angle;
+		float Angle;
 		public bool Visible = true;
 		public Node Parent { get; private set; }
 
@@ -96,7 +96,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public Vector4 Color = new Vector4(1.0f, 1.0f, 1.0f, 1.0f);
 		public BlendMode BlendMode;
 		public TRS Quad;
-		public Vector2 Center;
+		Vector2 Center;
 
 		public void CenterSprite(Vector2 center)
 		{
