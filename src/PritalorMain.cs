@@ -250,11 +250,13 @@ namespace Pritalor
 
 					//開始デモ
 					{
-						// The opening demo flag is set once and saved right away; after SAVEDATA
-						// returns, play continues at MENU.
+						// The opening demo flag is set once and saved right away (the record
+						// change flag makes SAVEDATA write it); after SAVEDATA returns, play
+						// continues at MENU.
 						var work=Environ.GetInfo<int>("save","OpeningDemo");
 						if(work==0) {
 							Environ.SetInfo("save","OpeningDemo",1);
+							Environ.SetInfo("GameResultChangeRecord",1);
 							task.ChangeStatus((int)GameMainStatus.SAVEDATA);
 						}
 					}

@@ -115,6 +115,8 @@ namespace Pritalor.Tests
 		public void StartQuitsToMenuWithNoResult()
 		{
 			var game = Game.StartRound("Circle\n");
+			// Only the opening demo flag was saved, at the title.
+			string saved = File.ReadAllText("/Documents/SaveData.dat");
 			game.SetBoard(Game.Board());
 			game.Send(Game.READY + "Circle\nx100\nStart\nx5\n");
 			Assert.True(game.RunUntil(() => game.Play == null, 400));
@@ -123,7 +125,8 @@ namespace Pritalor.Tests
 			Assert.NotEqual(100, Game.Get<int>("GameResult"));
 			Assert.Equal(0, Game.Get<int>("GameResultScore"));
 			Assert.Equal(0, Environ.GetInfo<REPLAY_INFO>("ReplayInfo").cube.param[0]);
-			Assert.Empty(Directory.GetFiles("/Documents"));
+			Assert.Equal(new[] { "/Documents/SaveData.dat" }, Directory.GetFiles("/Documents"));
+			Assert.Equal(saved, File.ReadAllText("/Documents/SaveData.dat"));
 		}
 	}
 }
