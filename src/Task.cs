@@ -307,6 +307,7 @@ public class Task {
 	//-----------------------
 	public Task		CreateTask( int priority = LOW ) {
 		Task task = new Task();
+		task.parentTask = this;
 
 		// Bits 28 and up select the list: LOW (0x10000000) gives type 1 and a post-step child,
 		// HIGH (0) gives a pre-step child. The low 28 bits are the node index, clamped to the last
@@ -358,6 +359,7 @@ public class Task {
 	//-----------------------
 	public T		CreateTask<T>( int priority = LOW ) where T : Task, new() {
 		T task = new T();
+		task.parentTask = this;
 
 		// Same split as the non-generic CreateTask: bits 28 and up choose pre or post, the rest is
 		// clamped to taskNodeNum - 1.
@@ -405,8 +407,8 @@ public class Task {
 	// タスク設定
 	//-----------------------
 	public void		SetTask( Task task, int priority = LOW ) {
-		// Same split as CreateTask, but the child's parentTask is never set here, so GetParentTask
-		// and GetOriginTask on it stop at the child itself.
+		// Same split as CreateTask; the task becomes this task's child.
+		task.parentTask = this;
 		int	type = priority >> 28;
 		priority &= 0x0FFFFFFF;
 
