@@ -437,6 +437,7 @@ namespace Pritalor
 		private static float musicVol;
 		private static int musicSlot;
 		private static float musicFadeTime;
+		private static float musicFadeVol;
 		private static BgmPlayer musicPlayer;
 
 		//-----------------------
@@ -471,15 +472,21 @@ namespace Pritalor
 				if(musicPlayer != null)
 				{
 					float vol = musicPlayer.Volume;
-					// This lowers the volume by one per-frame step each update. Once the volume
-					// would go below zero, it is pinned to 0 and the player is stopped and
-					// disposed, which ends the fade.
-					vol -= 1.0f/Environ.GetFramePerSec(musicFadeTime);
+					// This moves the volume one per-frame step toward musicFadeVol each update. A
+					// fade to zero ends once the volume would go below zero: it is pinned to 0 and
+					// the player is stopped and disposed. Any other fade ends on its volume.
+					float step = 1.0f/Environ.GetFramePerSec(musicFadeTime);
+					vol += (vol < musicFadeVol) ? step : -step;
 					{
 						if(vol < 0)
 						{	
 							musicPlayer.Volume = 0;
 							StopMusic(0.0f);
+						}
+						else if(musicFadeVol > 0 && Math.Abs(vol - musicFadeVol) < step)
+						{
+							musicPlayer.Volume = musicFadeVol;
+							musicFadeTime = 0;
 						}
 						else
 						{
@@ -815,9 +822,9 @@ namespace Pritalor
 			}
 			musicPlayer.Play();
 
-			// Playing cancels any fade-out in progress and restores full volume.
+			// Playing cancels any fade in progress and restores the music volume setting.
 			musicFadeTime = 0;
-			musicPlayer.Volume =  1.0f;
+			musicPlayer.Volume =  musicVol;
 	
 			return slot;
 		}
@@ -854,6 +861,7 @@ namespace Pritalor
 				// actual stop when it reaches zero.
 				if(time > 0.0f)
 				{
+					musicFadeVol = 0;
 					musicFadeTime = time;
 				}
 				else
@@ -876,6 +884,7 @@ namespace Pritalor
 			{
 				if(time > 0.0f)
 				{
+					musicFadeVol = 0;
 					musicFadeTime = time;
 				}
 				else
@@ -943,11 +952,11 @@ namespace Pritalor
 		//-----------------------			
 		public static void FadeMusic(int slot, float vol, float time)
 		{
-			// The volume is set at once. The time is stored as musicFadeTime, so Update then fades
-			// the music down from this volume and stops it.
+			// The target and time are stored, so Update then fades the music from its volume to
+			// the target, at the step that takes a full volume to zero in time seconds.
 			if(IsPlayMusic(slot) == true)
 			{
-				musicPlayer.Volume = vol;
+				musicFadeVol = vol;
 				musicFadeTime = time;
 			}
 		}
