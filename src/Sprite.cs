@@ -14,8 +14,8 @@ namespace Pritalor
 		// ステータスフラグ
 		public const uint ACTIVE =		0x00000001;	// 表示、行動ON
 		/// <summary>
-		/// A sprite is in the scene only while both ACTIVE and VISIBLE are set; clearing either one
-		/// removes it.
+		/// Setting VISIBLE puts a sprite in the scene; it leaves as soon as ACTIVE and VISIBLE are no
+		/// longer both set.
 		/// </summary>
 		public const uint VISIBLE =	0x00000002;	// 描画ON
 		// 使い方ごとの名前
@@ -36,9 +36,10 @@ namespace Pritalor
 		public void SetStatus(uint status = 0xffffffff)
 		{
 			// Adding the VISIBLE bit attaches the sprite at spritePriority the first time;
-			// spriteSetPriority of -1 marks it as not yet attached.
+			// spriteSetPriority of -1 marks it as not yet attached, and a sprite with no priority
+			// yet stays out of the scene until SetPriority gives it one.
 			spriteStatus |= status;
-			if ((status & VISIBLE) == VISIBLE && spriteSetPriority == -1) {
+			if ((status & VISIBLE) == VISIBLE && spriteSetPriority == -1 && spritePriority != -1) {
 				Graphics.Scene.AddChild(this, spritePriority);
 				spriteSetPriority = spritePriority;
 			}
@@ -80,9 +81,9 @@ namespace Pritalor
 			spritePos.Y = 0;
 			spriteOffset.X = 0;
 			spriteOffset.Y = 0;
-			// Scale starts at zero, so the sprite has no visible size until SetScale is called.
-			spriteScale.X = 0;
-			spriteScale.Y = 0;
+			// Scale starts at one, as the node's own scale does.
+			spriteScale.X = 1;
+			spriteScale.Y = 1;
 			spriteRot = 0;
 			spriteColor.R = 1;
 			spriteColor.G = 1;
@@ -90,8 +91,8 @@ namespace Pritalor
 			spriteColor.A = 1;
 			spriteCenter.X = 0;
 			spriteCenter.Y = 0;
-			// A priority of -1 means no draw order has been chosen yet; SetStatus(VISIBLE) would
-			// then add the child at -1.
+			// A priority of -1 means no draw order has been chosen yet; SetStatus(VISIBLE) then
+			// leaves the sprite out of the scene.
 			spritePriority = -1;
 			spriteSetPriority = -1;
 			spriteProc = null;
@@ -514,9 +515,9 @@ namespace Pritalor
 				spritePattern = pat % (TextureInfo.NumTiles.X * TextureInfo.NumTiles.Y);
 				TileIndex2D = new Vector2i(spritePattern % TextureInfo.NumTiles.X, TextureInfo.NumTiles.Y - spritePattern / TextureInfo.NumTiles.X - 1);
 				if (spriteAnime != null) {
-					// With an animation set, play time is moved to the end of step pat-1, which
-					// treats pat as a step index rather than a tile number.
-					pat--;
+					// With an animation set, play time is moved to the start of the step that
+					// shows this tile (0 when no step shows it).
+					pat = System.Array.FindIndex(spriteAnime, a => a.pattern == spritePattern) - 1;
 					if (pat < 0) {
 						spriteAnimePlayTime = 0;
 					} else {
