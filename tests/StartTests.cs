@@ -24,6 +24,8 @@ namespace Pritalor.Tests
 			Assert.Contains(screen, l => l.Contains("title/title_bg.png"));
 			Assert.DoesNotContain(screen, l => l.Contains("loading/"));
 			Assert.NotNull(game.Screen("GameTitle"));
+			Assert.Same(game.Main, game.Screen("GameTitle").GetParentTask());
+			Assert.Same(game.Main, game.Screen("GameTitle").GetOriginTask());
 		}
 
 		[Fact]
@@ -68,6 +70,10 @@ namespace Pritalor.Tests
 			game.Run(40);
 			Assert.Null(game.Screen("GameTitle"));
 			Assert.NotNull(game.Screen("GameMenu"));
+
+			// The first start marks the opening demo as shown, and that is saved.
+			new Game("x5\n", keepDocuments: true).Run(5);
+			Assert.Equal(1, Game.Save<int>("OpeningDemo"));
 		}
 
 		[Fact]
@@ -85,6 +91,26 @@ namespace Pritalor.Tests
 			Assert.Contains("sound: /Application/data/sound/SE_cube_exp.wav", output);
 			Assert.Contains("sound: /Application/data/sound/SE_sweep_st.wav", output);
 			Assert.Contains("sound: /Application/data/sound/GM_voice", output);
+		}
+
+		[Fact]
+		public void MusicFadesToItsTargetAndPlaysOn()
+		{
+			var game = new Game("x150\n");
+			game.Run(10);
+			Sound.FadeMusic(0, 0.5f, 1.0f);
+			game.Run(15);
+			float volume = MusicPlayer().Volume;
+			Assert.True(volume > 0.5f && volume < 1.0f, volume.ToString());
+			game.Run(60);
+			Assert.True(Sound.IsPlayMusic(0));
+			Assert.Equal(0.5f, MusicPlayer().Volume);
+		}
+
+		static Sce.PlayStation.Core.Audio.BgmPlayer MusicPlayer()
+		{
+			var field = typeof(Sound).GetField("musicPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			return (Sce.PlayStation.Core.Audio.BgmPlayer)field.GetValue(null);
 		}
 	}
 }
