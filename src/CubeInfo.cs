@@ -392,7 +392,7 @@ namespace Pritalor
 						spr.SetStatus(Sprite.STATUS_CURRENT);
 						spr = effectSprite[EFFECT_SPR_FLASH+1];
 						spr.SetStatus(Sprite.STATUS_CURRENT);
-						spr = effectSprite[EFFECT_SPR_FLASH+0];
+						spr = effectSprite[EFFECT_SPR_FLASH+2];
 						spr.SetColor(1.0f, 1.0f, 1.0f, 1.0f*cubeAnime);
 						spr.SetFrame(1.0f - spr.GetFrame(), PuzzleScene.AXIS_X);
 						spr.SetStatus(Sprite.STATUS_CURRENT);

@@ -114,7 +114,7 @@ namespace Pritalor
 			// Call this once per frame. deltaTime comes from the previous stored time, so the
 			// first call after Init measures from Init.
 			double time = Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DirectorTime;
-			deltaTime = syncTimer - time;
+			deltaTime = time - syncTimer;
 			syncTimer = time;
 		}
 		// 更新タイマーの現在時刻取得

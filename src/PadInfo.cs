@@ -104,7 +104,8 @@ namespace Pritalor
 		/// <param name="repeat">リピートパターン</param>
 		public void InitKeyRepeat(GamePadButtons buttons = (GamePadButtons.Up | GamePadButtons.Down | GamePadButtons.Left | GamePadButtons.Right), RepeatInfo[] repeat = null)
 		{
-			// Each call registers a new handler with Input without removing the previous one.
+			// A handler from an earlier call is removed from Input before the new one registers.
+			Term();
 			keyRepeat = new KeyRepeat(buttons, repeat);
 		}
 

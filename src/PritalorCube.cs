@@ -927,8 +927,10 @@ namespace Pritalor
 					} else {
 						tmpCube = AssigenCube(GetCubeNumber(4));
 						cubeInfo[y, x] = tmpCube;
-						for (int n = 0; n < 4; n++) {
-							if (!IsGroupCube()) {
+						for (int n = 0; n <= 4; n++) {
+							// After four rerolls the last number is kept even if it still
+							// completes a square.
+							if (!IsGroupCube() || n == 4) {
 								// Rewritten through SetCubeNumber only now, because the rerolls
 								// assign cubeNumber directly.
 								tmpCube.SetCubeNumber(tmpCube.cubeNumber);
