@@ -70,7 +70,7 @@ namespace Pritalor
 
 		public PritalorCube() {
 			cubeData = new CubeData();
-			cubeInfo = new CubeInfo[8, 8];
+			cubeInfo = new CubeInfo[PuzzleScene.MSIZE, PuzzleScene.MSIZE];
 
 			markerStatus = new int[MAX_MARKER];
 			markerTimer = new float[MAX_MARKER];
@@ -97,11 +97,11 @@ namespace Pritalor
 		public void InitCube() {
 			cubeInfoListIndex = 0;
 			for (int n = 0; n < 69; n++) {
-				cubeInfoList[n].SetCubeNumber(-2);
+				cubeInfoList[n].SetCubeNumber(PuzzleScene.CUBE_BLANK_NUMBER);
 			}
 
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					cubeInfo[y, x] = null;
 				}
 			}
@@ -114,7 +114,7 @@ namespace Pritalor
 			}
 			cubeData.shareSpriteIndex = 0;
 			for (int n = 0; n < 256; n++) {
-				cubeData.shareSprite[n].UnSetStatus(3);
+				cubeData.shareSprite[n].UnSetStatus(Sprite.STATUS_DISPLAY);
 			}
 			spawnCubeTimer = 0.0f;
 			rotationCubeDirection = 0;
@@ -140,7 +140,7 @@ namespace Pritalor
 				sprite.SetTexture(cubeData.cubeTexture[1]);
 				sprite.SetCenter(0.5f, 0.5f);
 				sprite.SetPriority(880);
-				sprite.UnSetStatus(2);
+				sprite.UnSetStatus(Sprite.STATUS_CURRENT);
 				cubeInfoList[y].cubeSprite = sprite;
 			}
 			InitCube();
@@ -154,12 +154,12 @@ namespace Pritalor
 			int index = cubeInfoListIndex;
 			for (int n = 0; n < 69; n++) {
 				CubeInfo cube = cubeInfoList[index];
-				if (cube.cubeNumber == -2) {
+				if (cube.cubeNumber == PuzzleScene.CUBE_BLANK_NUMBER) {
 					cube.cubeData = cubeData;
 					cube.cubeColor = color;
 					cube.cubeType = type;
 					cube.cubeMark = 0;
-					cube.cubeAction = 0;
+					cube.cubeAction = CubeData.CUBE_ACTION_NORMAL;
 					cube.cubeRotTimer = 0.0f;
 					cube.cubeTimer = 0.0f;
 
@@ -171,7 +171,7 @@ namespace Pritalor
  					sprite.SetScale(1.0f, 1.0f);
  					sprite.SetColor(1.0f, 1.0f, 1.0f, 1.0f);
  					sprite.SetPriority(880);
-					sprite.UnSetStatus(2);
+					sprite.UnSetStatus(Sprite.STATUS_CURRENT);
 
 					index++;
 					if(index >= 69){
@@ -238,15 +238,15 @@ namespace Pritalor
 			float rotTimer = 0.0f;
 			ulong counter = 0;
 			CubeInfo[] cube = new CubeInfo[64];
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					CubeInfo tmpCube = cubeInfo[y, x];
 					if(tmpCube != null){
 						if (tmpCube.cubeNumber > 0 &&
 							tmpCube.cubeNumber < 5 &&
-							tmpCube.cubeColor == 0 &&
-							tmpCube.cubeType != 2 &&
-							tmpCube.cubeAction == 0 &&
+							tmpCube.cubeColor == PuzzleScene.CUBE_COLOR_GRAY &&
+							tmpCube.cubeType != PuzzleScene.CUBE_TYPE_SKILL &&
+							tmpCube.cubeAction == CubeData.CUBE_ACTION_NORMAL &&
 							tmpCube.cubeRotTimer >= rotTimer) {
 							if (tmpCube.cubeRotTimer > rotTimer) {
 								counter = 0;
@@ -267,8 +267,8 @@ namespace Pritalor
 		}
 		//---------------------------------------------------------------------------
 		public void CubeMarkClear() {
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					CubeInfo tmpCube = cubeInfo[y, x];
 					if(tmpCube != null)	tmpCube.cubeMark = 0;
 				}
@@ -282,8 +282,8 @@ namespace Pritalor
 		//---------------------------------------------------------------------------
 		public int MarkGroupCube() {
 			int total = 0;
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					CubeInfo cube = cubeInfo[y, x];
 					if (cube != null) {
 						if (cube.cubeMark != 0) {
@@ -305,7 +305,7 @@ namespace Pritalor
 					tmpCube[3] = cubeInfo[y + 1, x];
 					bool stat = true;
 					for (int n = 0; n < 4; n++) {
-						if (tmpCube[n] == null || tmpCube[n].cubeNumber == 0 || tmpCube[n].cubeNumber == -1) {
+						if (tmpCube[n] == null || tmpCube[n].cubeNumber == 0 || tmpCube[n].cubeNumber == PuzzleScene.CUBE_NEXT_NUMBER) {
 							stat = false;
 							break;
 						}
@@ -326,16 +326,16 @@ namespace Pritalor
 						bool vanish = true;
 						// A wildcard in slot 0 leaves the number open (0) until the first
 						// non-wildcard cube sets it. Four wildcards vanish with number 0.
-						if (tmpCube[0].cubeType == 2) {
+						if (tmpCube[0].cubeType == PuzzleScene.CUBE_TYPE_SKILL) {
 							number = 0;
 						} else {
 							number = tmpCube[0].cubeNumber;
 						}
 						for (int n = 0; n < 4; n++) {
-							if (tmpCube[n].cubeType == 2) {
+							if (tmpCube[n].cubeType == PuzzleScene.CUBE_TYPE_SKILL) {
 								special = true;
 							} else {
-								if (number == 0 && tmpCube[n].cubeType != 2) {
+								if (number == 0 && tmpCube[n].cubeType != PuzzleScene.CUBE_TYPE_SKILL) {
 									number = tmpCube[n].cubeNumber;
 								}
 								if (tmpCube[n].cubeNumber == number) {
@@ -386,7 +386,7 @@ namespace Pritalor
 			tmpCube[3] = cubeInfo[y + 1, x];
 			bool stat = true;
 			for (int n = 0; n < 4; n++) {
-				if (tmpCube[n] == null || tmpCube[n].cubeNumber == 0 || tmpCube[n].cubeNumber == -1) {
+				if (tmpCube[n] == null || tmpCube[n].cubeNumber == 0 || tmpCube[n].cubeNumber == PuzzleScene.CUBE_NEXT_NUMBER) {
 					stat = false;
 					break;
 				}
@@ -402,15 +402,15 @@ namespace Pritalor
 			if (stat) {
 				int number;
 				bool vanish = true;
-				if (tmpCube[0].cubeType == 2) {
+				if (tmpCube[0].cubeType == PuzzleScene.CUBE_TYPE_SKILL) {
 					number = 0;
 				} else {
 					number = tmpCube[0].cubeNumber;
 				}
 				for (int n = 0; n < 4; n++) {
-					if (tmpCube[n].cubeType == 2) {
+					if (tmpCube[n].cubeType == PuzzleScene.CUBE_TYPE_SKILL) {
 					} else {
-						if (number == 0 && tmpCube[n].cubeType != 2) {
+						if (number == 0 && tmpCube[n].cubeType != PuzzleScene.CUBE_TYPE_SKILL) {
 							number = tmpCube[n].cubeNumber;
 						}
 						if (tmpCube[n].cubeNumber == number) {
@@ -439,8 +439,8 @@ namespace Pritalor
 		}
 		//---------------------------------------------------------------------------
 		public void MarkFieldCube(int num) {
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					CubeInfo cube = cubeInfo[y, x];
 					if (cube != null &&
 						cube.IsAvailCube() &&
@@ -453,12 +453,12 @@ namespace Pritalor
 		}
 		//---------------------------------------------------------------------------
 		public void DeleteMarkCube(int mark = -1) {
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					CubeInfo cube = cubeInfo[y, x];
 					if (cube != null && cube.cubeMark == mark) {
 						cubeInfo[y, x] = null;
-						cube.SetCubeNumber(-2);
+						cube.SetCubeNumber(PuzzleScene.CUBE_BLANK_NUMBER);
 					}
 				}
 			}
@@ -468,7 +468,7 @@ namespace Pritalor
 			for (int n = 0; n < 69; n++) {
 				CubeInfo cube = cubeInfoList[n];
 				if (cube.IsAvailCube() &&
-					(cube.cubeAction == action || (action == -1 && cube.cubeAction != 0))) {
+					(cube.cubeAction == action || (action == -1 && cube.cubeAction != CubeData.CUBE_ACTION_NORMAL))) {
 					return true;
 				}
 			}
@@ -522,8 +522,8 @@ namespace Pritalor
 		}
 		//---------------------------------------------------------------------------
 		private void SetFieldMarkNumCubeAction(int num, int mark, int action = 0, bool retry = true) {
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					CubeInfo cube = cubeInfo[y, x];
 					if (cube != null &&
 						cube.IsAvailCube() &&
@@ -600,7 +600,7 @@ namespace Pritalor
 				CubeInfo cube = cubeInfoList[n];
 				if (cube.IsAvailCube() &&
 					cube.cubeMark > 0 &&
-					cube.cubeType == 0 &&
+					cube.cubeType == PuzzleScene.CUBE_TYPE_NORMAL &&
 					cube.cubeColor == color) {
 					count++;
 				}
@@ -625,14 +625,14 @@ namespace Pritalor
 			int count = 0;
 			for (int n = 0; n < 69; n++) {
 				CubeInfo cube = cubeInfoList[n];
-				if (type == 2) {
+				if (type == PuzzleScene.CUBE_TYPE_SKILL) {
 					if (cube.IsAvailCube() &&
-						cube.cubeMark == mark && cube.cubeType == 2) {
+						cube.cubeMark == mark && cube.cubeType == PuzzleScene.CUBE_TYPE_SKILL) {
 						count++;
 					}
 				} else {
 					if (cube.IsAvailCube() &&
-						cube.cubeMark == mark && cube.cubeType != 2 && cube.cubeColor == type) {
+						cube.cubeMark == mark && cube.cubeType != PuzzleScene.CUBE_TYPE_SKILL && cube.cubeColor == type) {
 						count++;
 					}
 				}
@@ -646,7 +646,7 @@ namespace Pritalor
 				CubeInfo cube = cubeInfoList[n];
 				if (cube.IsAvailCube()) {
 					cube.CubeAction();
-					if (cube.cubeColor == 0) {
+					if (cube.cubeColor == PuzzleScene.CUBE_COLOR_GRAY) {
 						cube.cubeRotTimer += secPerFrame;
 					}
 				}
@@ -693,7 +693,7 @@ namespace Pritalor
 					markerTimer[n] += Environ.GetSecPerFrame(1.0f);
 					if (markerTimer[n] > 1.0f) {
 						for (int m = 0; m < 4; m++) {
-							markerSprite[n, m].UnSetStatus(1);
+							markerSprite[n, m].UnSetStatus(Sprite.STATUS_USE);
 						}
 						markerStatus[n] = 0;
 					}
@@ -704,23 +704,23 @@ namespace Pritalor
 
 		//---------------------------------------------------------------------------
 		private void CheckSpawnCube() {
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					CubeInfo cube = cubeInfo[y, x];
-					if (cube != null && cube.cubeAction == 9) {
+					if (cube != null && cube.cubeAction == CubeData.CUBE_ACTION_NEXT_SELECT_LOOP) {
 						if (spawnCubeTimer > (0.15f)) {
 							Sound.PlaySound(0, "SE_cube_app");
 							spawnCubeTimer = 0.0f;
 						}
 						CubeInfo newCube = GetNextCube();
-						newCube.SetCubeAction(10, true);
+						newCube.SetCubeAction(CubeData.CUBE_ACTION_INIT, true);
 						newCube.cubeCounter = newCube.cubeNumber;
 						newCube.cubeNumber = 0;
 						newCube.cubeActionTimer = cube.cubeActionTimer;
 						newCube.cubeRotTimer = cube.cubeRotTimer;
 						newCube.cubeSprite.SetPosition(GetCubeXPos(x), GetCubeYPos(y));
 						cubeInfo[y, x] = newCube;
-						cube.SetCubeNumber(-2);
+						cube.SetCubeNumber(PuzzleScene.CUBE_BLANK_NUMBER);
 					}
 				}
 			}
@@ -736,12 +736,12 @@ namespace Pritalor
 		}
 		//---------------------------------------------------------------------------
 		private void DispCubeInfo() {
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					CubeInfo cube = cubeInfo[y, x];
 					if (cube != null && cube.cubeNumber > 0) {
 						cube.cubeSprite.SetPosition(GetCubeXPos(x), GetCubeYPos(y));
-						cube.cubeSprite.SetStatus(2);
+						cube.cubeSprite.SetStatus(Sprite.STATUS_CURRENT);
 					}
 				}
 			}
@@ -753,13 +753,13 @@ namespace Pritalor
 			int vanish = 0;
 			for (int n = 0; n < 4; n++) {
 				CubeInfo cube = cubeInfo[y + CubeIndex[n, 1], x + CubeIndex[n, 0]];
-				if (cube != null && cube.cubeColor == 1 && cube.cubeAction != 2) {
+				if (cube != null && cube.cubeColor == PuzzleScene.CUBE_COLOR_BLACK && cube.cubeAction != CubeData.CUBE_ACTION_BLACK_GY) {
 					vanish++;
 				} else if (cube != null && (cube.cubeColor == 2 || cube.cubeColor == 3 || cube.cubeMark != 0)) {
 					stable++;
-				} else if (cube == null || cube.cubeAction == 8 || cube.cubeAction == 9 ) {
+				} else if (cube == null || cube.cubeAction == CubeData.CUBE_ACTION_NEXT_SELECT || cube.cubeAction == CubeData.CUBE_ACTION_NEXT_SELECT_LOOP ) {
 					notRotate++;
-				} else if (cube != null && (cube.cubeColor == 0 || cube.cubeAction == 2)) {
+				} else if (cube != null && (cube.cubeColor == PuzzleScene.CUBE_COLOR_GRAY || cube.cubeAction == CubeData.CUBE_ACTION_BLACK_GY)) {
 					return true;
 				}
 			}
@@ -775,15 +775,15 @@ namespace Pritalor
 				prize = 1;
 				for (int n = 0; n < 4; n++) {
 					CubeInfo tmpCube = cubeInfo[y + CubeIndex[n, 1], x + CubeIndex[n, 0]];
-					if (tmpCube == null || (tmpCube.cubeMark == 0 && (tmpCube.cubeColor == 0 || tmpCube.cubeColor == 1)) || tmpCube.cubeNumber == 0 || tmpCube.cubeMark == 0) {
-						cubeInfo[y + CubeIndex[n, 1], x + CubeIndex[n, 0]] = AssigenCube(-1);
-						if (tmpCube != null && (tmpCube.cubeNumber != 0 || tmpCube.cubeAction == 10)) {
+					if (tmpCube == null || (tmpCube.cubeMark == 0 && (tmpCube.cubeColor == PuzzleScene.CUBE_COLOR_GRAY || tmpCube.cubeColor == PuzzleScene.CUBE_COLOR_BLACK)) || tmpCube.cubeNumber == 0 || tmpCube.cubeMark == 0) {
+						cubeInfo[y + CubeIndex[n, 1], x + CubeIndex[n, 0]] = AssigenCube(PuzzleScene.CUBE_NEXT_NUMBER);
+						if (tmpCube != null && (tmpCube.cubeNumber != 0 || tmpCube.cubeAction == CubeData.CUBE_ACTION_INIT)) {
 							if (tmpCube.cubeType == 1 && tmpCube.cubeNumber != 0) {
 								prize = 2;
 								if (direction == 0) {
-									tmpCube.SetCubeAction(5, true);
+									tmpCube.SetCubeAction(CubeData.CUBE_ACTION_CHANGE_NEXT, true);
 								} else {
-									tmpCube.SetCubeAction(6, true);
+									tmpCube.SetCubeAction(CubeData.CUBE_ACTION_CHANGE_BACK, true);
 								}
 							}
 							tmpCube.cubeSprite.SetPriority(900);
@@ -826,9 +826,9 @@ namespace Pritalor
 						int y = rotationCubeY + CubeMoveIndex[rotationCubeDirection, n, 1];
 						tmpCube.cubeSprite.SetPosition(GetCubeXPos(x), GetCubeYPos(y));
 						tmpCube.cubeSprite.SetOffset(0, 0);
-						if (cubeInfo[y, x] != null && cubeInfo[y, x].cubeNumber == -1) {
-							cubeInfo[y, x].SetCubeNumber(-2);
-							if (tmpCube.cubeNumber != 0 || tmpCube.cubeAction == 10) {
+						if (cubeInfo[y, x] != null && cubeInfo[y, x].cubeNumber == PuzzleScene.CUBE_NEXT_NUMBER) {
+							cubeInfo[y, x].SetCubeNumber(PuzzleScene.CUBE_BLANK_NUMBER);
+							if (tmpCube.cubeNumber != 0 || tmpCube.cubeAction == CubeData.CUBE_ACTION_INIT) {
 								tmpCube.cubeSprite.SetPriority(880);
 							}
 							cubeInfo[y, x] = tmpCube;
@@ -838,13 +838,13 @@ namespace Pritalor
 								tmpN = n + 1;
 								if (tmpN >= 4) tmpN = 0;
 								if (tmpCube.cubeType == 1 && tmpCube.cubeNumber != 0) {
-									tmpCube.SetCubeAction(5, true);
+									tmpCube.SetCubeAction(CubeData.CUBE_ACTION_CHANGE_NEXT, true);
 								}
 							} else {
 								tmpN = n - 1;
 								if (tmpN < 0) tmpN = 3;
 								if (tmpCube.cubeType == 1 && tmpCube.cubeNumber != 0) {
-									tmpCube.SetCubeAction(6, true);
+									tmpCube.SetCubeAction(CubeData.CUBE_ACTION_CHANGE_BACK, true);
 								}
 							}
 							rotationCube[tmpN] = tmpCube;
@@ -857,8 +857,8 @@ namespace Pritalor
 					for (int n = 0; n < 4; n++) {
 						int x = rotationCubeX + CubeMoveIndex[rotationCubeDirection, n, 0];
 						int y = rotationCubeY + CubeMoveIndex[rotationCubeDirection, n, 1];
-						if (cubeInfo[y, x] != null && cubeInfo[y, x].cubeNumber == -1) {
-							cubeInfo[y, x].SetCubeNumber(-2);
+						if (cubeInfo[y, x] != null && cubeInfo[y, x].cubeNumber == PuzzleScene.CUBE_NEXT_NUMBER) {
+							cubeInfo[y, x].SetCubeNumber(PuzzleScene.CUBE_BLANK_NUMBER);
 							cubeInfo[y, x] = null;
 						}
 					}
@@ -881,9 +881,9 @@ namespace Pritalor
 		}
 		//---------------------------------------------------------------------------
 		public bool IsGameOver() {
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
-					if (cubeInfo[y, x] == null || cubeInfo[y, x].cubeColor != 1 || cubeInfo[y, x].cubeAction == 2) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
+					if (cubeInfo[y, x] == null || cubeInfo[y, x].cubeColor != PuzzleScene.CUBE_COLOR_BLACK || cubeInfo[y, x].cubeAction == CubeData.CUBE_ACTION_BLACK_GY) {
 						return false;
 					}
 				}
@@ -893,8 +893,8 @@ namespace Pritalor
 
 		//---------------------------------------------------------------------------
 		public bool IsAllDelete() {
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					if (cubeInfo[y, x] != null && cubeInfo[y, x].cubeMark > -1) {
 						return false;
 					}
@@ -909,8 +909,8 @@ namespace Pritalor
 		
 		//---------------------------------------------------------------------------
 		public void InitFieldCube(INITIAL_CUBE cube = null) {
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 8; x++) {
+			for (int y = 0; y < PuzzleScene.MSIZE; y++) {
+				for (int x = 0; x < PuzzleScene.MSIZE; x++) {
 					CubeInfo tmpCube;
 					if (cube != null) {
 						int tmp = cube.field[y, x];
@@ -925,7 +925,7 @@ namespace Pritalor
 							cubeInfo[y, x] = tmpCube;
 						}
 					} else {
-						tmpCube = AssigenCube(GetCubeNumber(4));
+						tmpCube = AssigenCube(GetCubeNumber(PuzzleScene.MAX_CUBE));
 						cubeInfo[y, x] = tmpCube;
 						for (int n = 0; n <= 4; n++) {
 							// After four rerolls the last number is kept even if it still
@@ -936,14 +936,14 @@ namespace Pritalor
 								tmpCube.SetCubeNumber(tmpCube.cubeNumber);
 								break;
 							}
-							tmpCube.cubeNumber = GetCubeNumber(4);
+							tmpCube.cubeNumber = GetCubeNumber(PuzzleScene.MAX_CUBE);
 						}
 	
 					}
 					if (tmpCube != null) {
 						tmpCube.cubeSprite.SetPosition(GetCubeXPos(x), GetCubeYPos(y));
 						if(tmpCube.cubeNumber > 0){
-							tmpCube.cubeSprite.SetStatus(2);
+							tmpCube.cubeSprite.SetStatus(Sprite.STATUS_CURRENT);
 						}
 					}
 				}
@@ -956,14 +956,14 @@ namespace Pritalor
 		public void SetWaitingFieldCube() {
 			// Each cell in reading order starts its animation 0.03 later than the one before.
 			float cubeAnime = 2.0f;
-			for (int n = 0; n < 8; n++) {
-				for (int m = 0; m < 8; m++) {
+			for (int n = 0; n < PuzzleScene.MSIZE; n++) {
+				for (int m = 0; m < PuzzleScene.MSIZE; m++) {
 					if (cubeInfo[n, m] == null) {
 						CubeInfo tmpCube = AssigenCube();
 						tmpCube.cubeSprite.SetPosition(GetCubeXPos(m), GetCubeYPos(n));
 						tmpCube.cubeAnime = cubeAnime;
 						tmpCube.cubeActionTimer = 0.0f;
-						tmpCube.SetCubeAction(8, true);
+						tmpCube.SetCubeAction(CubeData.CUBE_ACTION_NEXT_SELECT, true);
 						cubeInfo[n, m] = tmpCube;
 					}
 					cubeAnime += 0.03f;
@@ -980,7 +980,7 @@ namespace Pritalor
 					type = 1;
 				}
 			}
-			CubeInfo cube = AssigenCube(GetCubeNumber(4), 0, type);
+			CubeInfo cube = AssigenCube(GetCubeNumber(PuzzleScene.MAX_CUBE), 0, type);
 			return cube;
 		}
 
