@@ -150,7 +150,7 @@ namespace Pritalor
 			{
 				shareSprite[i] = layer.CreateSprite();
 				// Clearing status bits 1 and 2 marks each new sprite as free for AssigenSprite.
-				shareSprite[i].UnSetStatus(3u);
+				shareSprite[i].UnSetStatus(Sprite.STATUS_DISPLAY);
 			}
 			// The layer is kept only after all loading and sprite creation have finished.
 			spriteLayer = layer;
@@ -168,7 +168,7 @@ namespace Pritalor
 				Sprite spr = shareSprite[index];
 				// A slot is free when status bit 1 is clear; the bit is set again below, so a
 				// sprite stays taken until something clears that bit.
-				if (spr.GetStatus(1u) == 0) 
+				if (spr.GetStatus(Sprite.STATUS_USE) == 0) 
 				{
 					// Every transform, colour, pattern, blend mode and speed is reset, because a
 					// reused sprite would otherwise carry over the previous user's state.
@@ -181,7 +181,7 @@ namespace Pritalor
 					spr.SetPattern(0);
 					spr.SetBlendFunc(BlendFuncFactor.SrcAlpha, BlendFuncFactor.OneMinusSrcAlpha);
 					spr.spriteSpeed = new Vector3(0, 0, 0);
-					spr.SetStatus(1u);
+					spr.SetStatus(Sprite.STATUS_USE);
 					// The cursor moves past the granted slot and wraps, e.g. granting slot 255
 					// leaves the next search starting at 0.
 					if (++index >= 256) index = 0;

@@ -50,19 +50,19 @@ namespace Pritalor
 		/// </summary>
 		private TextureInfo GetCubeTexture(int num, int color = 0, int type = 0)
 		{
-			if (type == 0) {
-				if (color == 0) return cubeData.cubeTexture[num];
-				else if (color == 1) return cubeData.cubeBlackTexture[num];
+			if (type == PuzzleScene.CUBE_TYPE_NORMAL) {
+				if (color == PuzzleScene.CUBE_COLOR_GRAY) return cubeData.cubeTexture[num];
+				else if (color == PuzzleScene.CUBE_COLOR_BLACK) return cubeData.cubeBlackTexture[num];
 				else if (color == 2) return cubeData.cubeOraTexture[num];
 				else if (color == 3) return cubeData.cubeRedTexture[num];
 			} else if (type == 1) {
-				if (color == 0) return cubeData.multiTexture[num];
-				else if (color == 1) return cubeData.multiBlackTexture[num];
+				if (color == PuzzleScene.CUBE_COLOR_GRAY) return cubeData.multiTexture[num];
+				else if (color == PuzzleScene.CUBE_COLOR_BLACK) return cubeData.multiBlackTexture[num];
 				else if (color == 2) return cubeData.multiOraTexture[num];
 				else if (color == 3) return cubeData.multiRedTexture[num];
-			} else if (type == 2) {
-				if (color == 0) return cubeData.specialTexture[num];
-				else if (color == 1) return cubeData.specialBlackTexture[num];
+			} else if (type == PuzzleScene.CUBE_TYPE_SKILL) {
+				if (color == PuzzleScene.CUBE_COLOR_GRAY) return cubeData.specialTexture[num];
+				else if (color == PuzzleScene.CUBE_COLOR_BLACK) return cubeData.specialBlackTexture[num];
 				else if (color == 2) return cubeData.specialOraTexture[num];
 				else if (color == 3) return cubeData.specialRedTexture[num];
 			}
@@ -73,13 +73,13 @@ namespace Pritalor
 
 		public CubeInfo()
 		{
-			cubeNumber = -2;
+			cubeNumber = PuzzleScene.CUBE_BLANK_NUMBER;
 			cubeMark = 0;
-			cubeColor = 0;
-			cubeAction = 0;
+			cubeColor = PuzzleScene.CUBE_COLOR_GRAY;
+			cubeAction = CubeData.CUBE_ACTION_NORMAL;
 			cubeTimer = 0.0f;
-			effectSprite = new Sprite[9];
-			for (int i=0;i<9;i++) {
+			effectSprite = new Sprite[EFFECT_SPR_NUM];
+			for (int i=0;i<EFFECT_SPR_NUM;i++) {
 				effectSprite[i] = null;
 			}
 		}
@@ -96,9 +96,9 @@ namespace Pritalor
 		{
 			// 0, -1 and -2 have no texture, so the cube sprite is hidden and every effect sprite
 			// is released instead of looking one up.
-			if ((num == 0) || (num == -2) || (num == -1)) {
+			if ((num == 0) || (num == PuzzleScene.CUBE_BLANK_NUMBER) || (num == PuzzleScene.CUBE_NEXT_NUMBER)) {
 				cubeSprite.UnSetStatus(Sprite.STATUS_CURRENT);
-				for (int i=0;i<9;i++) {
+				for (int i=0;i<EFFECT_SPR_NUM;i++) {
 					if (effectSprite[i] != null) {
 						effectSprite[i].UnSetStatus(Sprite.STATUS_DISPLAY);
 						effectSprite[i] = null;
@@ -195,7 +195,7 @@ namespace Pritalor
 			// new one is built.
 			if (retry || (!retry && cubeAction != action)) {
 				// スプライトリセット
-				for (int i = 0; i<9; i++) {
+				for (int i = 0; i<EFFECT_SPR_NUM; i++) {
 					if (effectSprite[i] != null) {
 						effectSprite[i].UnSetStatus(Sprite.STATUS_DISPLAY);
 						effectSprite[i] = null;
@@ -695,7 +695,7 @@ namespace Pritalor
 						if (cubeAnime >= 0.5f)	{
 							// The number is taken from cubeCounter, which the caller is expected
 							// to have set.
-							cubeNumber = (int)cubeCounter;
+							cubeNumber = cubeCounter;
 							SetCubeAction(CubeData.CUBE_ACTION_NORMAL);
 						}
 					}
