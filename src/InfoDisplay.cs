@@ -145,7 +145,7 @@ namespace Pritalor
 			pritalorPlayer = pritalor;
 			spriteLayer = layer;
 			for (int i = 0; i < InfoTextureList.GetLength(0); i++){
-				// Entry 12 is split into 10 frames in one row, so SetFrame(d, 1) selects the glyph
+				// Entry 12 is split into 10 frames in one row, so SetFrame(d, AXIS_X) selects the glyph
 				// for digit d.
 				if (i == 12){
 					infoTexture[i] = spriteLayer.LoadTexture(InfoTextureList[i], new Sce.PlayStation.HighLevel.GameEngine2D.Base.Vector2i(10, 1));
@@ -347,7 +347,7 @@ namespace Pritalor
 						sprite.SetTexture(infoTexture[12]);
 						sprite.SetCenter(0.5f, 0.5f);
 						sprite.SetScale(1.0f, 1.0f);
-						sprite.SetFrame((int)MathUtil.GetDigit((uint)param, i), 1);
+						sprite.SetFrame(MathUtil.GetDigit((uint)param, i), PuzzleScene.AXIS_X);
 						sprite.SetColor(new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
 						sprite.SetPriority(980);
 						sprite.SetStatus(Sprite.STATUS_DISP);
@@ -383,7 +383,7 @@ namespace Pritalor
 						sprite.SetTexture(infoTexture[12]);
 						sprite.SetCenter(0.5f, 0.5f);
 						sprite.SetScale(1.0f, 1.0f);
-						sprite.SetFrame((int)MathUtil.GetDigit((uint)param, i), 1);
+						sprite.SetFrame(MathUtil.GetDigit((uint)param, i), PuzzleScene.AXIS_X);
 						sprite.SetColor(new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
 						sprite.SetPriority(980);
 						sprite.SetStatus(Sprite.STATUS_DISP);
@@ -767,7 +767,7 @@ namespace Pritalor
 					scoreSprite[i].SetPosition(pos);
 					scoreSprite[i].SetPriority(980);
 					// Each counter shows frame 9 until the first DispScore replaces it.
-					scoreSprite[i].SetFrame(9, 1);
+					scoreSprite[i].SetFrame(9, PuzzleScene.AXIS_X);
 					
 					// Index 0 is the rightmost digit. Each higher digit sits 0.055 further left.
 					pos.X -= 0.055f;
@@ -786,7 +786,7 @@ namespace Pritalor
 					hiScoreSprite[i].SetCenter(0.5f, 0.5f);
 					hiScoreSprite[i].SetPosition(pos);
 					hiScoreSprite[i].SetPriority(980);
-					hiScoreSprite[i].SetFrame(9, 1);
+					hiScoreSprite[i].SetFrame(9, PuzzleScene.AXIS_X);
 
 					pos.X -= 0.055f;
 				}
@@ -807,7 +807,7 @@ namespace Pritalor
 					levelSprite[i].SetCenter(0.5f, 0.5f);
 					levelSprite[i].SetPosition(pos);
 					levelSprite[i].SetPriority(980);
-					levelSprite[i].SetFrame(9, 1);
+					levelSprite[i].SetFrame(9, PuzzleScene.AXIS_X);
 					
 					pos.X -= 0.055f;
 				}
@@ -829,7 +829,7 @@ namespace Pritalor
 					cubesSprite[i].SetCenter(0.5f, 0.5f);
 					cubesSprite[i].SetPosition(pos);
 					cubesSprite[i].SetPriority(980);
-					cubesSprite[i].SetFrame(9, 1);
+					cubesSprite[i].SetFrame(9, PuzzleScene.AXIS_X);
 					
 					pos.X -= 0.055f;
 				}
@@ -847,7 +847,7 @@ namespace Pritalor
 					timerSprite[i].SetCenter(0.5f, 0.5f);
 					timerSprite[i].SetPosition(pos);
 					timerSprite[i].SetPriority(980);
-					timerSprite[i].SetFrame(9, 1);
+					timerSprite[i].SetFrame(9, PuzzleScene.AXIS_X);
 					
 					// The timer digits use larger glyphs and are spaced 0.125 apart.
 					pos.X -= 0.125f;
@@ -869,7 +869,7 @@ namespace Pritalor
 					numberSprite[i].SetCenter(0.5f, 0.5f);
 					numberSprite[i].SetPosition(pos);
 					numberSprite[i].SetPriority(980);
-					numberSprite[i].SetFrame(9, 1);
+					numberSprite[i].SetFrame(9, PuzzleScene.AXIS_X);
 					
 					pos.X -= 0.0425f;
 				}
@@ -887,7 +887,7 @@ namespace Pritalor
 					turnSprite[i].SetCenter(0.5f, 0.5f);
 					turnSprite[i].SetPosition(pos);
 					turnSprite[i].SetPriority(980);
-					turnSprite[i].SetFrame(9, 1);
+					turnSprite[i].SetFrame(9, PuzzleScene.AXIS_X);
 					
 					pos.X -= 0.0425f;
 				}
@@ -905,7 +905,7 @@ namespace Pritalor
 					limitSprite[i].SetCenter(0.5f, 0.5f);
 					limitSprite[i].SetPosition(pos);
 					limitSprite[i].SetPriority(980);
-					limitSprite[i].SetFrame(9, 1);
+					limitSprite[i].SetFrame(9, PuzzleScene.AXIS_X);
 					
 					pos.X -= 0.0425f;
 				}
@@ -923,7 +923,7 @@ namespace Pritalor
 					restSprite[i].SetCenter(0.5f, 0.5f);
 					restSprite[i].SetPosition(pos);
 					restSprite[i].SetPriority(980);
-					restSprite[i].SetFrame(9, 1);
+					restSprite[i].SetFrame(9, PuzzleScene.AXIS_X);
 					
 					pos.X -= 0.125f;
 				}
@@ -951,11 +951,11 @@ namespace Pritalor
 					// Unused leading positions show 0 and stay visible. The field is zero-padded
 					// to a fixed width, so 1234 shows as 000001234.
 					if (i < digitNum){
-						scoreSprite[i].SetFrame((int)MathUtil.GetDigit((uint)num, i), 1);
+						scoreSprite[i].SetFrame(MathUtil.GetDigit((uint)num, i), PuzzleScene.AXIS_X);
 						scoreSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					else{
-						scoreSprite[i].SetFrame(0, 1);
+						scoreSprite[i].SetFrame(0, PuzzleScene.AXIS_X);
 						scoreSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 				}
@@ -971,11 +971,11 @@ namespace Pritalor
 				digitNum = MathUtil.GetDigitNum((uint)num);
 				for (i = 0; i < 9; i++){
 					if (i < digitNum){
-						hiScoreSprite[i].SetFrame((int)MathUtil.GetDigit((uint)num, i), 1);
+						hiScoreSprite[i].SetFrame(MathUtil.GetDigit((uint)num, i), PuzzleScene.AXIS_X);
 						hiScoreSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					else{
-						hiScoreSprite[i].SetFrame(0, 1);
+						hiScoreSprite[i].SetFrame(0, PuzzleScene.AXIS_X);
 						hiScoreSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 				}
@@ -990,11 +990,11 @@ namespace Pritalor
 				digitNum = MathUtil.GetDigitNum((uint)num);
 				for (i = 0; i < 3; i++){
 					if (i < digitNum){
-						levelSprite[i].SetFrame((int)MathUtil.GetDigit((uint)num, i), 1);
+						levelSprite[i].SetFrame(MathUtil.GetDigit((uint)num, i), PuzzleScene.AXIS_X);
 						levelSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					else{
-						levelSprite[i].SetFrame(0, 1);
+						levelSprite[i].SetFrame(0, PuzzleScene.AXIS_X);
 						levelSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 				}
@@ -1009,11 +1009,11 @@ namespace Pritalor
 				digitNum = MathUtil.GetDigitNum((uint)num);
 				for (i = 0; i < 5; i++){
 					if (i < digitNum){
-						cubesSprite[i].SetFrame((int)MathUtil.GetDigit((uint)num, i), 1);
+						cubesSprite[i].SetFrame(MathUtil.GetDigit((uint)num, i), PuzzleScene.AXIS_X);
 						cubesSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					else{
-						cubesSprite[i].SetFrame(0, 1);
+						cubesSprite[i].SetFrame(0, PuzzleScene.AXIS_X);
 						cubesSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 				}
@@ -1026,11 +1026,11 @@ namespace Pritalor
 				digitNum = MathUtil.GetDigitNum((uint)timer);
 				for (i = 0; i < 3; i++){
 					if (i < digitNum){
-						timerSprite[i].SetFrame((int)MathUtil.GetDigit((uint)timer, i), 1);
+						timerSprite[i].SetFrame(MathUtil.GetDigit((uint)timer, i), PuzzleScene.AXIS_X);
 						timerSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					else{
-						timerSprite[i].SetFrame(0, 1);
+						timerSprite[i].SetFrame(0, PuzzleScene.AXIS_X);
 						timerSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					// The digits turn red once 30 seconds or fewer remain.
@@ -1055,11 +1055,11 @@ namespace Pritalor
 				digitNum = MathUtil.GetDigitNum((uint)num);
 				for (i = 0; i < 2; i++){
 					if (i < digitNum){
-						numberSprite[i].SetFrame((int)MathUtil.GetDigit((uint)num, i), 1);
+						numberSprite[i].SetFrame(MathUtil.GetDigit((uint)num, i), PuzzleScene.AXIS_X);
 						numberSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					else{
-						numberSprite[i].SetFrame(0, 1);
+						numberSprite[i].SetFrame(0, PuzzleScene.AXIS_X);
 						numberSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 				}
@@ -1071,11 +1071,11 @@ namespace Pritalor
 				digitNum = MathUtil.GetDigitNum((uint)num);
 				for (i = 0; i < 2; i++){
 					if (i < digitNum){
-						turnSprite[i].SetFrame((int)MathUtil.GetDigit((uint)num, i), 1);
+						turnSprite[i].SetFrame(MathUtil.GetDigit((uint)num, i), PuzzleScene.AXIS_X);
 						turnSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					else{
-						turnSprite[i].SetFrame(0, 1);
+						turnSprite[i].SetFrame(0, PuzzleScene.AXIS_X);
 						turnSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 				}
@@ -1088,11 +1088,11 @@ namespace Pritalor
 				digitNum = MathUtil.GetDigitNum((uint)num);
 				for (i = 0; i < 2; i++){
 					if (i < digitNum){
-						limitSprite[i].SetFrame((int)MathUtil.GetDigit((uint)num, i), 1);
+						limitSprite[i].SetFrame(MathUtil.GetDigit((uint)num, i), PuzzleScene.AXIS_X);
 						limitSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					else{
-						limitSprite[i].SetFrame(0, 1);
+						limitSprite[i].SetFrame(0, PuzzleScene.AXIS_X);
 						limitSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 				}
@@ -1107,11 +1107,11 @@ namespace Pritalor
 				digitNum = MathUtil.GetDigitNum((uint)num);
 				for (i = 0; i < 2; i++){
 					if (i < digitNum){
-						restSprite[i].SetFrame((int)MathUtil.GetDigit((uint)num, i), 1);
+						restSprite[i].SetFrame(MathUtil.GetDigit((uint)num, i), PuzzleScene.AXIS_X);
 						restSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					else{
-						restSprite[i].SetFrame(0, 1);
+						restSprite[i].SetFrame(0, PuzzleScene.AXIS_X);
 						restSprite[i].SetStatus(Sprite.STATUS_DISP);
 					}
 					if (num > 3){

@@ -151,7 +151,7 @@ namespace Pritalor
                     sprite.SetRotate(0.0f);
                     sprite.SetBlendFunc(Sce.PlayStation.Core.Graphics.BlendFuncFactor.SrcAlpha, Sce.PlayStation.Core.Graphics.BlendFuncFactor.OneMinusSrcAlpha);
                     sprite.SetColor(1.0f, 1.0f, 1.0f, 1.0f);
-                    sprite.SetFrame(0.0f, 1);
+                    sprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                     sprite.spriteSpeed = new Vector3(0.0f, 0.0f, 0.0f);
                     sprite.SetStatus(Sprite.STATUS_USE);
 
@@ -550,7 +550,7 @@ namespace Pritalor
                 case (CharacterAoyamaStatus.INIT):
                     this.waitMotion = true;
                     this.aoyamaSprite.SetPosition(AOYAMA_OFFSET_X + 0.0f, AOYAMA_OFFSET_Y + 0.0f);
-                    this.aoyamaSprite.SetFrame(0.0f, 1);
+                    this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                     this.aoyamaSprite2.UnSetStatus(Sprite.STATUS_DISP);
                     task.SetStatus((int)CharacterAoyamaStatus.STAND);
                     break;
@@ -566,7 +566,7 @@ namespace Pritalor
                     else if (task.GetCounter() == 1)
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[0]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         task.AddCounter(1);
                     }
                     else if (task.GetCounter() == 2)
@@ -605,7 +605,7 @@ namespace Pritalor
                         if (this.aoyamaSprite.GetFrame() >= 6.0f)
                         {
                             this.aoyamaSprite.SetTexture(this.aoyamaTexture[1]);
-                            this.aoyamaSprite.SetFrame(0.0f, 1);
+                            this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                             task.AddCounter(1);
                         }
                     }
@@ -625,7 +625,7 @@ namespace Pritalor
                             else
                             {
                                 this.aoyamaSprite.SetTexture(this.aoyamaTexture[0]);
-                                this.aoyamaSprite.SetFrame(0.0f, 1);
+                                this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                                 task.AddCounter(1);
                                 task.SetTimer(0.0f);
                             }
@@ -677,7 +677,7 @@ namespace Pritalor
                         string[] voice = voicelist;
                         this.pritalorPlayer.PlayVoice(0, voice[this.rand() % 2]);
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[2]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         task.AddCounter(1);
                     }
@@ -696,12 +696,12 @@ namespace Pritalor
                         this.aoyamaSprite.StepFrame(f);
                         if (this.aoyamaSprite.GetFrame() >= 5.0f)
                         {
-                            this.aoyamaSprite.SetFrame(3.0f, 1);
+                            this.aoyamaSprite.SetFrame(3.0f, PuzzleScene.AXIS_X);
                         }
 
                         if (task.AddTimer(Environ.GetSecPerFrame(1f)) >= 3.0f)
                         {
-                            this.aoyamaSprite.SetFrame(3.0f, 1);
+                            this.aoyamaSprite.SetFrame(3.0f, PuzzleScene.AXIS_X);
                             task.AddCounter(1);
                         }
                     }
@@ -713,7 +713,7 @@ namespace Pritalor
                         if (this.aoyamaSprite.GetFrame() <= 0.0f)
                         {
                             this.aoyamaSprite.SetTexture(this.aoyamaTexture[0]);
-                            this.aoyamaSprite.SetFrame(0.0f, 1);
+                            this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                             task.SetTimer(0.0f);
                             task.AddCounter(1);
                         }
@@ -748,20 +748,20 @@ namespace Pritalor
                         }
 
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[11]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         task.AddCounter(1);
                     }
                     else if ((task.GetCounter() == 1) && (this.aoyamaSprite.GetFrame() >= 6.0f))
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[12]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         task.AddCounter(1);
                     }
                     else if ((task.GetCounter() == 2) && (this.aoyamaSprite.GetFrame() >= 6.0f))
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[13]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         task.AddCounter(1);
                     }
                     else if ((task.GetCounter() == 3) && (this.aoyamaSprite.GetFrame() >= 2.0f))
@@ -804,7 +804,7 @@ namespace Pritalor
                         }
 
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[14]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         this.aoyamaSprite2.SetTexture(this.aoyamaTexture[19]);
                         this.aoyamaSprite2.SetColor(1.0f, 1.0f, 1.0f, 1.0f);
@@ -813,7 +813,7 @@ namespace Pritalor
                         this.aoyamaSprite2.SetPosition(AOYAMA_OFFSET_X, AOYAMA_OFFSET_Y + 1.4f);
                         this.aoyamaSprite2.SetOffset(0.0f, 0.0f);
                         this.aoyamaSprite2.SetRotate(Math.Pi * AKASAKA_OFFSET_X);
-                        this.aoyamaSprite2.SetFrame(0.0f, 1);
+                        this.aoyamaSprite2.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         // spriteSpeed.X is used here as the arc progress from 0 to 1, not as a
                         // velocity.
@@ -837,19 +837,19 @@ namespace Pritalor
                     else if ((task.GetCounter() == 2) && (this.aoyamaSprite.GetFrame() >= 6.0f))
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[15]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         task.AddCounter(1);
                     }
                     else if ((task.GetCounter() == 3) && (this.aoyamaSprite.GetFrame() >= 6.0f))
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[16]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         task.AddCounter(1);
                     }
                     else if ((task.GetCounter() == 4) && (this.aoyamaSprite.GetFrame() >= 6.0f))
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[17]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         task.AddCounter(1);
                     }
                     else if ((task.GetCounter() == 5) && (this.aoyamaSprite.GetFrame() >= 2.0f))
@@ -861,7 +861,7 @@ namespace Pritalor
                     else if ((task.GetCounter() == 6) && (this.aoyamaSprite.GetFrame() >= 6.0f))
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[18]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         task.AddCounter(1);
                     }
                     else if ((task.GetCounter() == 7) && (this.aoyamaSprite.GetFrame() >= 2.0f))
@@ -901,14 +901,14 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[21]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         this.aoyamaSprite2.SetTexture(this.aoyamaTexture[23]);
                         this.aoyamaSprite2.SetColor(1.0f, 1.0f, 1.0f, 1.0f);
                         this.aoyamaSprite2.SetPosition(AOYAMA_OFFSET_X + 0.05f, AOYAMA_OFFSET_Y - 0.15f);
                         this.aoyamaSprite2.SetOffset(0.0f, 0.0f);
                         this.aoyamaSprite2.SetRotate(0.0f);
-                        this.aoyamaSprite2.SetFrame(0.0f, 1);
+                        this.aoyamaSprite2.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         this.aoyamaSprite2.SetStatus(Sprite.STATUS_DISP);
 
                         this.pritalorPlayer.PlayVoice(0, "GM_voice08_A");
@@ -922,7 +922,7 @@ namespace Pritalor
                         // wrapping.
                         if (this.aoyamaSprite.GetFrame() >= 4.0f)
                         {
-                            this.aoyamaSprite.SetFrame(4.0f, 1);
+                            this.aoyamaSprite.SetFrame(4.0f, PuzzleScene.AXIS_X);
                         }
                     }
 
@@ -932,7 +932,7 @@ namespace Pritalor
                         // The overlay plays up to frame 10 and then freezes there.
                         if (this.aoyamaSprite2.GetFrame() >= 10.0f)
                         {
-                            this.aoyamaSprite2.SetFrame(10.0f, 1);
+                            this.aoyamaSprite2.SetFrame(10.0f, PuzzleScene.AXIS_X);
                         }
                     }
                     break;
@@ -943,14 +943,14 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[22]);
-                        this.aoyamaSprite.SetFrame(0.0f, 1);
+                        this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         this.aoyamaSprite2.SetTexture(this.aoyamaTexture[23]);
                         this.aoyamaSprite2.SetColor(1.0f, 1.0f, 1.0f, 1.0f);
                         this.aoyamaSprite2.SetPosition(AOYAMA_OFFSET_X + 0.05f, AOYAMA_OFFSET_Y - 0.15f);
                         this.aoyamaSprite2.SetOffset(0.0f, 0.0f);
                         this.aoyamaSprite2.SetRotate(0.0f);
-                        this.aoyamaSprite2.SetFrame(0.0f, 1);
+                        this.aoyamaSprite2.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         this.aoyamaSprite2.SetStatus(Sprite.STATUS_DISP);
                         task.AddCounter(1);
                     }
@@ -976,7 +976,7 @@ namespace Pritalor
                         this.aoyamaSprite.StepFrame(f);
                         if (this.aoyamaSprite.GetFrame() >= 3.0f)
                         {
-                            this.aoyamaSprite.SetFrame(3.0f, 1);
+                            this.aoyamaSprite.SetFrame(3.0f, PuzzleScene.AXIS_X);
                         }
                     }
 
@@ -985,7 +985,7 @@ namespace Pritalor
                         this.aoyamaSprite2.StepFrame(f);
                         if (this.aoyamaSprite2.GetFrame() >= 10.0f)
                         {
-                            this.aoyamaSprite2.SetFrame(10.0f, 1);
+                            this.aoyamaSprite2.SetFrame(10.0f, PuzzleScene.AXIS_X);
                         }
                     }
                     break;
@@ -1078,7 +1078,7 @@ namespace Pritalor
                 case (CharacterAkasakaStatus.INIT):
                     this.waitMotion = true;
                     this.akasakaSprite.SetPosition(AKASAKA_OFFSET_X + 0.0f, AKASAKA_OFFSET_Y + 0.0f);
-                    this.akasakaSprite.SetFrame(0.0f, 1);
+                    this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                     this.akasakaSprite2.UnSetStatus(Sprite.STATUS_DISP);
                     // Relies on STAND coming right after INIT in the enum.
                     task.SetNextStatus();
@@ -1089,7 +1089,7 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[0]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         task.AddCounter(1);
                     }
 
@@ -1098,12 +1098,12 @@ namespace Pritalor
                     if (this.akasakaSprite.GetFrame() < 1.0f)
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 3.0f);
-                        this.akasakaSprite.StepFrame(f, 2);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_Y);
                     }
                     else
                     {
                         float f = 1.0f / Environ.GetFramePerSec(2.0f / 15.0f);
-                        this.akasakaSprite.StepFrame(f, 2);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_Y);
                     }
 
                     // After 5 seconds of standing, danger has priority over a random wait motion.
@@ -1128,14 +1128,14 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[3]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         this.pritalorPlayer.PlayVoice(0, "GM_voice20_B");
                         task.AddCounter(1);
                     }
                     else if (task.GetCounter() == 1)
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 1.0f)
                         {
                             task.AddCounter(1);
@@ -1144,7 +1144,7 @@ namespace Pritalor
                     else if (task.GetCounter() == 2)
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 4.0f)
                         {
                             // Here the timer counts loops of frames 0–4. The motion repeats 5
@@ -1155,7 +1155,7 @@ namespace Pritalor
                             }
                             else
                             {
-                                this.akasakaSprite.SetFrame(0.0f, 1);
+                                this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                                 task.AddCounter(-1);
                             }
                         }
@@ -1163,32 +1163,32 @@ namespace Pritalor
                     else if (task.GetCounter() == 3)
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 5.0f)
                         {
-                            this.akasakaSprite.SetFrame(5.0f, 1);
+                            this.akasakaSprite.SetFrame(5.0f, PuzzleScene.AXIS_X);
                             task.AddCounter(1);
                         }
                     }
                     else if (task.GetCounter() == 4)
                     {
                         float f = 1.0f / Environ.GetFramePerSec(0.4f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 6.0f)
                         {
-                            this.akasakaSprite.SetFrame(6.0f, 1);
+                            this.akasakaSprite.SetFrame(6.0f, PuzzleScene.AXIS_X);
                             task.AddCounter(1);
                         }
                     }
                     else if (task.GetCounter() == 5)
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 7.0f)
                         {
                             // Parks on frame 6 before handing back to STAND. STAND's counter step
                             // 0 then resets the texture and frame.
-                            this.akasakaSprite.SetFrame(6.0f, 1);
+                            this.akasakaSprite.SetFrame(6.0f, PuzzleScene.AXIS_X);
                             task.SetStatus((int)CharacterAkasakaStatus.STAND);
                         }
                     }
@@ -1198,17 +1198,17 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[4]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         this.pritalorPlayer.PlayVoice(0, "GM_voice21_B");
                         task.AddCounter(1);
                     }
 
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 6.0f)
                         {
-                            this.akasakaSprite.SetFrame(0.0f, 1);
+                            this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                             // Adds one per loop of the 6-frame sheet. Four loops then end the
                             // motion.
                             task.AddTimer(1);
@@ -1225,18 +1225,18 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[5]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         this.pritalorPlayer.PlayVoice(0, "GM_voice44_B");
                         task.AddCounter(1);
                     }
 
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         // Loops frames 1–2 after the first play. Only the 4-second timer ends it.
                         if (this.akasakaSprite.GetFrame() >= 3.0f)
                         {
-                            this.akasakaSprite.SetFrame(1.0f, 1);
+                            this.akasakaSprite.SetFrame(1.0f, PuzzleScene.AXIS_X);
                         }
                     }
 
@@ -1250,17 +1250,17 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[6]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         this.pritalorPlayer.PlayVoice(0, "GM_voice45_B");
                         task.AddCounter(1);
                     }
 
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 4.0f)
                         {
-                            this.akasakaSprite.SetFrame(1.0f, 1);
+                            this.akasakaSprite.SetFrame(1.0f, PuzzleScene.AXIS_X);
                         }
                     }
 
@@ -1274,7 +1274,7 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[7]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         task.AddCounter(1);
                     }
@@ -1283,13 +1283,13 @@ namespace Pritalor
                         // The body animates in every step. Step 1 holds it between frames 1 and 2
                         // until every ball has been taken in.
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
 
                         if (task.GetCounter() == 1)
                         {
                             if (this.akasakaSprite.GetFrame() >= 2.0f)
                             {
-                                this.akasakaSprite.SetFrame(1.0f, 1);
+                                this.akasakaSprite.SetFrame(1.0f, PuzzleScene.AXIS_X);
                             }
 
                             if (energyBallExist == false)
@@ -1312,7 +1312,7 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[8]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         this.akasakaSprite2.SetTexture(this.akasakaTexture[9]);
                         // The overlay starts fully transparent and fades in during step 1.
@@ -1327,7 +1327,7 @@ namespace Pritalor
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
                         float r;
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
 
                         if (task.GetCounter() == 1)
                         {
@@ -1343,7 +1343,7 @@ namespace Pritalor
 
                             if (this.akasakaSprite.GetFrame() >= 2.0f)
                             {
-                                this.akasakaSprite.SetFrame(1.0f, 1);
+                                this.akasakaSprite.SetFrame(1.0f, PuzzleScene.AXIS_X);
                             }
 
                             // The last ball has arrived: play a random swallow voice and restart
@@ -1361,7 +1361,7 @@ namespace Pritalor
                         {
                             if (this.akasakaSprite.GetFrame() >= 2.0f)
                             {
-                                this.akasakaSprite.SetFrame(1.0f, 1);
+                                this.akasakaSprite.SetFrame(1.0f, PuzzleScene.AXIS_X);
                             }
 
                             if (task.AddTimer(Environ.GetSecPerFrame(1f)) >= 1.25f)
@@ -1389,7 +1389,7 @@ namespace Pritalor
 
                             // Keeps the body on frame 1 during the fade-out, overriding the
                             // StepFrame call above.
-                            this.akasakaSprite.SetFrame(1.0f, 1);
+                            this.akasakaSprite.SetFrame(1.0f, PuzzleScene.AXIS_X);
                         }
                     }
                     break;
@@ -1398,7 +1398,7 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[10]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         this.akasakaSprite2.SetTexture(this.akasakaTexture[11]);
                         this.akasakaSprite2.SetColor(1.0f, 1.0f, 1.0f, 0.0f);
@@ -1422,7 +1422,7 @@ namespace Pritalor
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
                         float r;
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
 
                         if (task.GetCounter() == 1)
                         {
@@ -1438,7 +1438,7 @@ namespace Pritalor
                             // Texture 10 has 5 frames.
                             if (this.akasakaSprite.GetFrame() >= 4.0f)
                             {
-                                this.akasakaSprite.SetFrame(1.0f, 1);
+                                this.akasakaSprite.SetFrame(1.0f, PuzzleScene.AXIS_X);
                             }
 
                             if (energyBallExist == false)
@@ -1455,7 +1455,7 @@ namespace Pritalor
                         {
                             if (this.akasakaSprite.GetFrame() >= 4.0f)
                             {
-                                this.akasakaSprite.SetFrame(1.0f, 1);
+                                this.akasakaSprite.SetFrame(1.0f, PuzzleScene.AXIS_X);
                             }
 
                             if (task.AddTimer(Environ.GetSecPerFrame(1f)) >= 1.25f)
@@ -1479,7 +1479,7 @@ namespace Pritalor
                                 task.SetStatus((int)CharacterAkasakaStatus.STAND);
                             }
 
-                            this.akasakaSprite.SetFrame(1.0f, 1);
+                            this.akasakaSprite.SetFrame(1.0f, PuzzleScene.AXIS_X);
                         }
                     }
                     break;
@@ -1489,17 +1489,17 @@ namespace Pritalor
                     {
                         this.pritalorPlayer.PlayVoice(0, "GM_voice24_B");
                         this.akasakaSprite.SetTexture(this.akasakaTexture[13]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         task.AddCounter(1);
                     }
 
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         // Loops frames 2–3 until the 4-second timer returns Akasaka to STAND.
                         if (this.akasakaSprite.GetFrame() >= 4.0f)
                         {
-                            this.akasakaSprite.SetFrame(2.0f, 1);
+                            this.akasakaSprite.SetFrame(2.0f, PuzzleScene.AXIS_X);
                         }
                     }
 
@@ -1515,17 +1515,17 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[14]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
                         this.pritalorPlayer.PlayVoice(0, "GM_voice22_B");
                         task.AddCounter(1);
                     }
 
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 2.0f)
                         {
-                            this.akasakaSprite.SetFrame(2.0f, 1);
+                            this.akasakaSprite.SetFrame(2.0f, PuzzleScene.AXIS_X);
                         }
                     }
                     break;
@@ -1537,7 +1537,7 @@ namespace Pritalor
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[14]);
-                        this.akasakaSprite.SetFrame(0.0f, 1);
+                        this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         this.akasakaSprite2.SetTexture(this.akasakaTexture[15]);
                         this.akasakaSprite2.SetColor(1.0f, 1.0f, 1.0f, 0.0f);
@@ -1549,17 +1549,17 @@ namespace Pritalor
                     if (task.GetCounter() == 1)
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 2.0f)
                         {
-                            this.akasakaSprite.SetFrame(2.0f, 1);
+                            this.akasakaSprite.SetFrame(2.0f, PuzzleScene.AXIS_X);
                             task.AddCounter(1);
                         }
                     }
                     else if (task.GetCounter() == 2)
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 5.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 3.0f)
                         {
                             task.AddCounter(1);
@@ -1568,7 +1568,7 @@ namespace Pritalor
                     else if (task.GetCounter() == 3)
                     {
                         float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                        this.akasakaSprite.StepFrame(f, 1);
+                        this.akasakaSprite.StepFrame(f, PuzzleScene.AXIS_X);
                         if (this.akasakaSprite.GetFrame() >= 4.0f)
                         {
                             task.AddCounter(1);
@@ -1601,10 +1601,10 @@ namespace Pritalor
 
                         {
                             float f = 1.0f / Environ.GetFramePerSec(1.0f / 12.0f);
-                            this.akasakaSprite2.StepFrame(f, 1);
+                            this.akasakaSprite2.StepFrame(f, PuzzleScene.AXIS_X);
                             if (this.akasakaSprite2.GetFrame() >= 6.0f)
                             {
-                                this.akasakaSprite2.SetFrame(3.0f, 1);
+                                this.akasakaSprite2.SetFrame(3.0f, PuzzleScene.AXIS_X);
                             }
                         }
                     }
@@ -1678,7 +1678,7 @@ namespace Pritalor
                 sprite.spriteSpeed.Z = System.Math.Min(7.0f, sprite.spriteSpeed.Z);
 
                 // アニメ
-                sprite.StepFrame(1.0f / Environ.GetFramePerSec(1.0f / 15.0f), 2);
+                sprite.StepFrame(1.0f / Environ.GetFramePerSec(1.0f / 15.0f), PuzzleScene.AXIS_Y);
 
                 // 座標チェック
                 const float t = 0.03f;
@@ -1740,7 +1740,7 @@ namespace Pritalor
                     this.aoyamaSprite.SetTexture(this.aoyamaTexture[7]);
                 }
                 // Restarts the newly chosen pose from its first frame.
-                this.aoyamaSprite.SetFrame(0.0f, 1);
+                this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
             }
         }
     }

@@ -132,7 +132,7 @@ namespace Pritalor
 				}
 				cursorSprite.SetPosition(-0.4f, GetItemYPos(select));
 				for (int i = 0; i < 2; i++) {
-					puzzleNumberSprite[i].SetFrame(MathUtil.GetDigit((uint)(puzzleNumber + 1), i), 1);
+					puzzleNumberSprite[i].SetFrame(MathUtil.GetDigit((uint)(puzzleNumber + 1), i), PuzzleScene.AXIS_X);
 				}
 				break;
 			case (int)MenuStatus.END:

@@ -61,7 +61,7 @@ namespace Pritalor
 			for (int i = 0; i < digitNum; i++) {
 				sprite = spriteLayer.CreateSprite("number", "game/image/number");
 				sprite.SetCenter(0.5f, 0.5f);
-				sprite.SetFrame(MathUtil.GetDigit((uint)value, i), 1);
+				sprite.SetFrame(MathUtil.GetDigit((uint)value, i), PuzzleScene.AXIS_X);
 				sprite.SetPosition(0.8f - 0.055f * i, y);
 				sprite.SetPriority(110);
 			}
