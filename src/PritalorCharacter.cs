@@ -345,16 +345,16 @@ namespace Pritalor
 
             // Putting both characters back to INIT replays their setup, including the waitMotion
             // flag and hiding the overlays.
-            var subw = this.SearchTask("Aoyama");
-            if (subw != null)
+            Task character = this.SearchTask("Aoyama");
+            if (character != null)
             {
-                subw.SetStatus(Task.INIT);
+                character.SetStatus(Task.INIT);
             }
 
-            subw = this.SearchTask("Akasaka");
-            if (subw != null)
+            character = this.SearchTask("Akasaka");
+            if (character != null)
             {
-                subw.SetStatus(Task.INIT);
+                character.SetStatus(Task.INIT);
             }
 
             this.akasakaDown = 0;
@@ -472,7 +472,7 @@ namespace Pritalor
         private void CharacterAoyama(Task task)
         {
             // 青山
-            if ((this.pritalorPlayer.gameAction & 64) != 0)
+            if ((this.pritalorPlayer.gameAction & PritalorPlayer.GAME_ACTION_COMBO) != 0)
             {
                 // Combo thresholds: 20 or more gives the strongest pose, 10–19 the pleased pose,
                 // and 7–9 only a random voice with no change of pose. Below 7, nothing happens.
@@ -486,23 +486,22 @@ namespace Pritalor
                 }
                 else if (this.pritalorPlayer.GetComboCount() >= 7)
                 {
-                    var voicelist = new string[] { "GM_voice02_A", "GM_voice09_A" };
-                    string[] voice = voicelist;
+                    string[] voice = new string[] { "GM_voice02_A", "GM_voice09_A" };
                     // rand() % 2 picks one of the two clips with roughly equal odds.
                     this.pritalorPlayer.PlayVoice(0, voice[this.rand() % 2]);
                 }
             }
-            else if ((this.pritalorPlayer.gameAction & 1024) != 0)
+            else if ((this.pritalorPlayer.gameAction & PritalorPlayer.GAME_ACTION_TIME_UP) != 0)
             {
                 this.waitMotion = false;
                 this.pritalorPlayer.PlayVoice(0, "GM_voice16_A");
             }
-            else if ((this.pritalorPlayer.gameAction & 2048) != 0)
+            else if ((this.pritalorPlayer.gameAction & PritalorPlayer.GAME_ACTION_CLEAR) != 0)
             {
                 this.waitMotion = false;
                 task.SetStatus((int)CharacterAoyamaStatus.PLEASED);
             }
-            else if ((this.pritalorPlayer.gameAction & (128 | PritalorPlayer.GAME_ACTION_AHST)) != 0)
+            else if ((this.pritalorPlayer.gameAction & (PritalorPlayer.GAME_ACTION_ALL_DELETE | PritalorPlayer.GAME_ACTION_AHST)) != 0)
             {
                 task.SetStatus((int)CharacterAoyamaStatus.PLEASED2);
                 if ((this.pritalorPlayer.gameAction & PritalorPlayer.GAME_ACTION_AHST) != 0)
@@ -510,7 +509,7 @@ namespace Pritalor
                     this.waitMotion = false;
                 }
             }
-            else if ((this.pritalorPlayer.gameAction & 512) != 0)
+            else if ((this.pritalorPlayer.gameAction & PritalorPlayer.GAME_ACTION_LOSE) != 0)
             {
                 this.waitMotion = false;
             }
@@ -673,8 +672,7 @@ namespace Pritalor
                 case (CharacterAoyamaStatus.WAIT_MOTION):
                     if (task.GetCounter() == 0)
                     {
-                        var voicelist = new string[] { "GM_voice06_A", "GM_voice07_A" };
-                        string[] voice = voicelist;
+                        string[] voice = new string[] { "GM_voice06_A", "GM_voice07_A" };
                         this.pritalorPlayer.PlayVoice(0, voice[this.rand() % 2]);
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[2]);
                         this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
@@ -731,13 +729,13 @@ namespace Pritalor
                     }
                     break;
                 case (CharacterAoyamaStatus.PLEASED):
-                    // Bit 2048 (the same bit that routes here from the top of this method) selects
+                    // The CLEAR bit (the same bit that routes here from the top of this method) selects
                     // a different voice and clears aoyamaNext. In that case the last pose holds
                     // until another status replaces it.
                     if (task.GetCounter() == 0)
                     {
                         this.aoyamaNext = true;
-                        if ((this.pritalorPlayer.gameAction & 2048) != 0)
+                        if ((this.pritalorPlayer.gameAction & PritalorPlayer.GAME_ACTION_CLEAR) != 0)
                         {
                             this.aoyamaNext = false;
                             this.pritalorPlayer.PlayVoice(0, "GM_voice15_A");
@@ -788,9 +786,9 @@ namespace Pritalor
                 case (CharacterAoyamaStatus.PLEASED2):
                     if (task.GetCounter() == 0)
                     {
-                        // Chooses the voice by the bit that caused the reaction: 128, then AHST.
+                        // Chooses the voice by the bit that caused the reaction: ALL_DELETE, then AHST.
                         // Any other cause, such as a combo of 20 or more, plays the default clip.
-                        if ((this.pritalorPlayer.gameAction & 128) != 0)
+                        if ((this.pritalorPlayer.gameAction & PritalorPlayer.GAME_ACTION_ALL_DELETE) != 0)
                         {
                             this.pritalorPlayer.PlayVoice(0, "GM_voice05_A");
                         }
@@ -812,7 +810,7 @@ namespace Pritalor
                         // body reaches frame 4 at counter step 1.
                         this.aoyamaSprite2.SetPosition(AOYAMA_OFFSET_X, AOYAMA_OFFSET_Y + 1.4f);
                         this.aoyamaSprite2.SetOffset(0.0f, 0.0f);
-                        this.aoyamaSprite2.SetRotate(Math.Pi * AKASAKA_OFFSET_X);
+                        this.aoyamaSprite2.SetRotate(Math.Pi * 1.2f);
                         this.aoyamaSprite2.SetFrame(0.0f, PuzzleScene.AXIS_X);
 
                         // spriteSpeed.X is used here as the arc progress from 0 to 1, not as a
@@ -886,7 +884,7 @@ namespace Pritalor
                         this.aoyamaSprite2.spriteSpeed.X = dir;
                         // One full turn over the arc, starting from the base angle of Pi * 1.2 set
                         // in step 0.
-                        this.aoyamaSprite2.SetRotate(Math.Pi * AKASAKA_OFFSET_X + Math.Pi * 2.0f * dir);
+                        this.aoyamaSprite2.SetRotate(Math.Pi * 1.2f + Math.Pi * 2.0f * dir);
                         // Maps progress 0..1 to -1..1 so the height below forms a parabola. For
                         // example, progress 0 gives offset 0, 0.5 gives the peak of 1.5, and 1
                         // gives 0 again.
@@ -1033,7 +1031,7 @@ namespace Pritalor
         private void CharacterAkasaka(Task task)
         {
             // 赤坂
-            if ((this.pritalorPlayer.gameAction & 128) != 0)
+            if ((this.pritalorPlayer.gameAction & PritalorPlayer.GAME_ACTION_ALL_DELETE) != 0)
             {
                 this.allDelete = 1;
             }
@@ -1350,8 +1348,7 @@ namespace Pritalor
                             // the timer for the 1.25 second hold.
                             if (energyBallExist == false)
                             {
-                                var voicelist = new string[] { "GM_voice25_C", "GM_voice27_C" };
-                                string[] voice = voicelist;
+                                string[] voice = new string[] { "GM_voice25_C", "GM_voice27_C" };
                                 this.pritalorPlayer.PlayVoice(0, voice[this.rand() % 2]);
                                 task.SetTimer(0.0f);
                                 task.AddCounter(1);
@@ -1405,8 +1402,7 @@ namespace Pritalor
                         this.akasakaSprite2.SetPosition(AKASAKA_OFFSET_X - 0.06f, AKASAKA_OFFSET_Y + 0.6f);
                         this.akasakaSprite2.SetStatus(Sprite.STATUS_DISP);
 
-                        var voicelist = new string[] { "GM_voice10_A", "GM_voice11_A" };
-                        string[] voice = voicelist;
+                        string[] voice = new string[] { "GM_voice10_A", "GM_voice11_A" };
                         // The all-clear voice plays only when the flag was set. Clearing it here
                         // stops a later inhale from repeating the voice.
                         if (this.allDelete != 0)
@@ -1443,8 +1439,7 @@ namespace Pritalor
 
                             if (energyBallExist == false)
                             {
-                                var voicelist = new string[] { "GM_voice26_C", "GM_voice28_C", "GM_voice48_C" };
-                                string[] voice = voicelist;
+                                string[] voice = new string[] { "GM_voice26_C", "GM_voice28_C", "GM_voice48_C" };
                                 // rand() % 3 picks one of the three clips.
                                 this.pritalorPlayer.PlayVoice(0, voice[this.rand() % 3]);
                                 task.SetTimer(0.0f);
@@ -1636,7 +1631,7 @@ namespace Pritalor
                         // Random launch angle of about ±π. rand() % 314 gives 0..313, so the angle
                         // ranges from -3.14 to 3.12 radians. For example, 100 gives (200 - 314) /
                         // 100 = -1.14 rad.
-                        double rad = (double)(this.rand() % 314 * 2 - 314) / 100.0;
+                        double rad = (this.rand() % 314 * 2 - 314) / 100.0;
                         // X and Y hold a unit-length burst velocity. Z, the homing speed, starts
                         // at 0 because AssigenSprite reset it.
                         sprite.spriteSpeed = new Vector3((float)System.Math.Cos(rad), (float)System.Math.Sin(rad), 0.0f);
@@ -1660,14 +1655,14 @@ namespace Pritalor
                 }
 
                 // 移動
-                Vector2 vector = this.energyBallTarget - sprite.GetPosition();
+                Vector2 toTarget = this.energyBallTarget - sprite.GetPosition();
                 // The direction to the target is recomputed every tick, so balls curve in even if
                 // the target changes between inhale levels.
-                double rad = System.Math.Atan2((double)vector.Y, (double)vector.X);
-                Vector2 vector2 = sprite.GetPosition();
-                vector2.X += (sprite.spriteSpeed.X + (float)System.Math.Cos(rad) * sprite.spriteSpeed.Z) / Environ.GetFramePerSec(1.0f);
-                vector2.Y += (sprite.spriteSpeed.Y + (float)System.Math.Sin(rad) * sprite.spriteSpeed.Z) / Environ.GetFramePerSec(1.0f);
-                sprite.SetPosition(vector2);
+                double rad = System.Math.Atan2(toTarget.Y, toTarget.X);
+                Vector2 pos = sprite.GetPosition();
+                pos.X += (sprite.spriteSpeed.X + (float)System.Math.Cos(rad) * sprite.spriteSpeed.Z) / Environ.GetFramePerSec(1.0f);
+                pos.Y += (sprite.spriteSpeed.Y + (float)System.Math.Sin(rad) * sprite.spriteSpeed.Z) / Environ.GetFramePerSec(1.0f);
+                sprite.SetPosition(pos);
 
                 // 減速
                 sprite.spriteSpeed.X -= sprite.spriteSpeed.X / Environ.GetFramePerSec(1.5f);
@@ -1681,12 +1676,12 @@ namespace Pritalor
                 sprite.StepFrame(1.0f / Environ.GetFramePerSec(1.0f / 15.0f), PuzzleScene.AXIS_Y);
 
                 // 座標チェック
-                const float t = 0.03f;
-                float z;
-                float y3;
-                z = this.energyBallTarget.X - vector2.X;
-                y3 = this.energyBallTarget.Y - vector2.Y;
-                if (((z * z) + (y3 * y3)) <= (t * t))
+                const float range = 0.03f;
+                float dx;
+                float dy;
+                dx = this.energyBallTarget.X - pos.X;
+                dy = this.energyBallTarget.Y - pos.Y;
+                if (((dx * dx) + (dy * dy)) <= (range * range))
                 {
                     Sound.PlaySound(0, "SE_sweep_st");
                     // Returns the sprite to the pool and empties the slot. IsEnergyBall then
