@@ -500,97 +500,79 @@ namespace Pritalor
 			SetInfo(defaultInfoGroup, name, info);
 		}
 		static private void SetInfo (string grp, string name, float[] info)
-		{	// 渡された情報のコピー
-			float[]	tmp = new float[info.Length];
-			tmp = info;
+		{	// 渡された情報をそのまま保存
 			Info	i = SearchInfo(grp, name, true);
-			i.info = tmp;
+			i.info = info;
 		}
 		static private void SetInfo (string name, float[] info)
 		{
 			SetInfo(defaultInfoGroup, name, info);
 		}
 		static private void SetInfo (string grp, string name, double[] info)
-		{	// 渡された情報のコピー
-			double[]	tmp = new double[info.Length];
-			tmp = info;
+		{	// 渡された情報をそのまま保存
 			Info	i = SearchInfo(grp, name, true);
-			i.info = tmp;
+			i.info = info;
 		}
 		static private void SetInfo (string name, double[] info)
 		{
 			SetInfo(defaultInfoGroup, name, info);
 		}
 		static private void SetInfo (string grp, string name, byte[] info)
-		{	// 渡された情報のコピー
-			byte[]	tmp = new byte[info.Length];
-			tmp = info;
+		{	// 渡された情報をそのまま保存
 			Info	i = SearchInfo(grp, name, true);
-			i.info = tmp;
+			i.info = info;
 		}
 		static private void SetInfo (string name, byte[] info)
 		{
 			SetInfo(defaultInfoGroup, name, info);
 		}
 		static private void SetInfo (string grp, string name, int[] info)
-		{	// 渡された情報のコピー
-			int[]	tmp = new int[info.Length];
-			tmp = info;
+		{	// 渡された情報をそのまま保存
 			Info	i = SearchInfo(grp, name, true);
-			i.info = tmp;
+			i.info = info;
 		}
 		static private void SetInfo (string name, int[] info)
 		{
 			SetInfo(defaultInfoGroup, name, info);
 		}
 		static private void SetInfo (string grp, string name, long[] info)
-		{	// 渡された情報のコピー
-			long[]	tmp = new long[info.Length];
-			tmp = info;
+		{	// 渡された情報をそのまま保存
 			Info	i = SearchInfo(grp, name, true);
-			i.info = tmp;
+			i.info = info;
 		}
 		static private void SetInfo (string name, long[] info)
 		{
 			SetInfo(defaultInfoGroup, name, info);
 		}
 		static private void SetInfo (string grp, string name, bool[] info)
-		{	// 渡された情報のコピー
-			bool[]	tmp = new bool[info.Length];
-			tmp = info;
+		{	// 渡された情報をそのまま保存
 			Info	i = SearchInfo(grp, name, true);
-			i.info = tmp;
+			i.info = info;
 		}
 		static private void SetInfo (string name, bool[] info)
 		{
 			SetInfo(defaultInfoGroup, name, info);
 		}
 		public static void SetInfo<T>(string grp, string name, T info) where T: new()
-		{	// 渡された情報のコピー
+		{	// 渡された情報をそのまま保存
 			// The stored object is the caller's own reference, so later changes to a reference
 			// type show through GetInfo.
-			T	tmp = new T(); tmp = info;
 			Info	i = SearchInfo(grp, name, true);
 			i.info = info;
 		}
 		public static void SetInfo<T>(string name, T info) where T: new()
-		{	// 渡された情報のコピー
-			T	tmp = new T(); tmp = info;
+		{	// 渡された情報をそのまま保存
 			Info	i = SearchInfo(defaultInfoGroup, name, true);
 			i.info = info;
 		}
 		public static void SetInfo<T>(string grp, string name, T[] info) where T: new()
-		{	// 渡された情報のコピー
-			// The stored array is the caller's array. tmp is not what gets stored.
-			T[]	tmp = new T[info.Length];
-			tmp = info;
+		{	// 渡された情報をそのまま保存
+			// The stored array is the caller's array.
 			Info	i = SearchInfo(grp, name, true);
 			i.info = info;
 		}
 		public static void SetInfo<T>(string name, T[] info) where T: new()
-		{	// 渡された情報のコピー
-			T[]	tmp = new T[info.Length];
-			tmp = info;
+		{	// 渡された情報をそのまま保存
 			Info	i = SearchInfo(defaultInfoGroup, name, true);
 			i.info = info;
 		}
@@ -724,18 +706,18 @@ namespace Pritalor
 						// The two trailer words are written in this order for LoadReplay.
 						uint	sum = 0xffffffff;
 						// キューブデータを書き込む
-						for (int i = 0; i < 8; ++i) {
-							for (int j = 0; j < 8; ++j) {
+						for (int i = 0; i < PuzzleScene.MSIZE; ++i) {
+							for (int j = 0; j < PuzzleScene.MSIZE; ++j) {
 								writer.Write(replayInfo.cube.field[i, j]);
 								sum += (uint)(replayInfo.cube.field[i, j]);
 							}
 						}
-						for (int i = 0; i < 4; ++i) {
+						for (int i = 0; i < PuzzleScene.MAX_INIT_PARAM; ++i) {
 							writer.Write(replayInfo.cube.param[i]);
 							sum += (uint)(replayInfo.cube.param[i]);
 						}
 						// 操作コマンドを書き込む
-						for (int i = 0; i < 18000; ++i) {
+						for (int i = 0; i < REPLAY_INFO.MAX_REPLAY_FRAME; ++i) {
 							writer.Write(replayInfo.command[i].frame);
 							sum += (uint)(replayInfo.command[i].frame);
 							writer.Write(replayInfo.command[i].operation);
@@ -777,18 +759,18 @@ namespace Pritalor
 						// trailer word a valid file leaves sum equal to 0.
 						uint	sum = 0;
 						// キューブデータを読み込む
-						for (int i = 0; i < 8; ++i) {
-							for (int j = 0; j < 8; ++j) {
+						for (int i = 0; i < PuzzleScene.MSIZE; ++i) {
+							for (int j = 0; j < PuzzleScene.MSIZE; ++j) {
 								replayInfo.cube.field[i, j] = reader.ReadInt32();
 								sum += (uint)(replayInfo.cube.field[i, j]);
 							}
 						}
-						for (int i = 0; i < 4; ++i) {
+						for (int i = 0; i < PuzzleScene.MAX_INIT_PARAM; ++i) {
 							replayInfo.cube.param[i] = reader.ReadInt32();
 							sum += (uint)(replayInfo.cube.param[i]);
 						}
 						// 操作コマンドを読み込む
-						for (int i = 0; i < 18000; ++i) {
+						for (int i = 0; i < REPLAY_INFO.MAX_REPLAY_FRAME; ++i) {
 							replayInfo.command[i].frame = reader.ReadInt16();
 							replayInfo.command[i].operation = reader.ReadInt16();
 							sum += (uint)(replayInfo.command[i].frame);
