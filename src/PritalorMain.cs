@@ -203,13 +203,13 @@ namespace Pritalor
 					 	// Each record is an 8x8 field plus four params, all Int32: 68 ints, 272
 					 	// bytes. A 2720-byte file gives 10 stages; a trailing partial record is
 					 	// dropped by the integer division.
-					 	var max=(int)fs.Length/sizeof(int)/(8*8+4);
+					 	var max=(int)fs.Length/sizeof(int)/(PuzzleScene.MSIZE*PuzzleScene.MSIZE+PuzzleScene.MAX_INIT_PARAM);
 						var br=new BinaryReader(fs);
 						var data=new INITIAL_CUBE[max];
 						for(int i=0;i<max;i++) {
 							var cube=new INITIAL_CUBE();
-							for(int y=0;y<8;y++) {
-								for(int x=0;x<8;x++) {
+							for(int y=0;y<PuzzleScene.MSIZE;y++) {
+								for(int x=0;x<PuzzleScene.MSIZE;x++) {
 									// Field is read row by row, so the file stores y as the outer
 									// index and x as the inner.
 									cube.field[y,x]=br.ReadInt32();
@@ -237,8 +237,7 @@ namespace Pritalor
 				break;
 			case (int)GameMainStatus.TITLE:
 				{
-					var work=CreateTask<PritalorTitle>("GameTitle",LOW);
-					gameTask=work;
+					gameTask=CreateTask<PritalorTitle>("GameTitle",LOW);
 					task.SetNextStatus();
 				}
 				break;
@@ -253,8 +252,7 @@ namespace Pritalor
 						// The opening demo flag is set once and saved right away (the record
 						// change flag makes SAVEDATA write it); after SAVEDATA returns, play
 						// continues at MENU.
-						var work=Environ.GetInfo<int>("save","OpeningDemo");
-						if(work==0) {
+						if(Environ.GetInfo<int>("save","OpeningDemo")==0) {
 							Environ.SetInfo("save","OpeningDemo",1);
 							Environ.SetInfo("GameResultChangeRecord",1);
 							task.ChangeStatus((int)GameMainStatus.SAVEDATA);
@@ -264,8 +262,7 @@ namespace Pritalor
 				break;
 			case (int)GameMainStatus.MENU:
 				{
-					var work=CreateTask<PritalorMenu>("GameMenu",LOW);
-					gameTask=work;							
+					gameTask=CreateTask<PritalorMenu>("GameMenu",LOW);
 					task.SetNextStatus();
 				}
 				break;
@@ -292,8 +289,7 @@ namespace Pritalor
 				break;
 			case (int)GameMainStatus.GAME:
 				{
-					var work=CreateTask<PritalorPlay>("GamePlay",LOW);
-					gameTask=work;
+					gameTask=CreateTask<PritalorPlay>("GamePlay",LOW);
 					task.SetNextStatus();
 				}
 				break;
@@ -301,8 +297,7 @@ namespace Pritalor
 				if(gameTask.IsRunProcess()==false) {
 					// Play needs its own Term before the task is deleted; the other screens are
 					// deleted directly.
-					var work=(PritalorPlay)gameTask;
-					work.Term();
+					((PritalorPlay)gameTask).Term();
 					DeleteTask(gameTask);
 					gameTask=null;
 					switch(Environ.GetInfo<int>("GameMode")) {
@@ -326,8 +321,7 @@ namespace Pritalor
 				break;
 			case (int)GameMainStatus.RESULT:
 				{
-					var work=CreateTask<PritalorResult>("GameResult",LOW);
-					gameTask=work;
+					gameTask=CreateTask<PritalorResult>("GameResult",LOW);
 					task.SetNextStatus();
 				}
 				break;
