@@ -179,7 +179,7 @@ namespace Pritalor
 			InitInfoDisplay();
 			// InitDispScore reads pritalorPlayer.gameMode, so pritalorPlayer has to be assigned first.
 			InitDispScore();
-			SetStatus(0);
+			SetStatus(INIT);
 		}
 
 		/// <summary>
@@ -758,7 +758,7 @@ namespace Pritalor
 				scoreTextSprite.SetPosition(-1.30f, 0.85f);
 				scoreTextSprite.SetPriority(980);
 				
-				Vector2	pos = new Vector2(-1.0799999f, 0.77500004f);
+				Vector2	pos = new Vector2(-1.08f, 0.775f);
 				
 				for (int i = 0; i < 9; i++){
 					scoreSprite[i] = spriteLayer.CreateSprite();
@@ -779,7 +779,7 @@ namespace Pritalor
 				hiScoreTextSprite.SetPosition(-1.30f, 0.65f);
 				hiScoreTextSprite.SetPriority(980);
 				
-				pos = new Vector2(-1.0799999f, 0.575f);
+				pos = new Vector2(-1.08f, 0.575f);
 				for (int i = 0; i < 9; i++){
 					hiScoreSprite[i] = spriteLayer.CreateSprite();
 					hiScoreSprite[i].SetTexture(numberTexture);
@@ -800,7 +800,7 @@ namespace Pritalor
 				levelTextSprite.SetPosition(1.20f, 0.85f);
 				levelTextSprite.SetPriority(980);
 				
-				Vector2	pos = new Vector2(1.2687501f, 0.760f);
+				Vector2	pos = new Vector2(1.26875f, 0.760f);
 				for (int i = 0; i < 3; i++){
 					levelSprite[i] = spriteLayer.CreateSprite();
 					levelSprite[i].SetTexture(numberTexture);
@@ -822,7 +822,7 @@ namespace Pritalor
 				cubesTextSprite.SetPriority(980);
 				
 				
-				Vector2	pos = new Vector2(1.3100001f, 0.760f);
+				Vector2	pos = new Vector2(1.31f, 0.760f);
 				for (int i = 0; i < 5; i++){
 					cubesSprite[i] = spriteLayer.CreateSprite();
 					cubesSprite[i].SetTexture(numberTexture);
@@ -898,7 +898,7 @@ namespace Pritalor
 				limitTextSprite.SetPosition(-1.30f, 0.65f);
 				limitTextSprite.SetPriority(980);
 				
-				pos = new Vector2(-1.30f, 0.55999994f);
+				pos = new Vector2(-1.30f, 0.56f);
 				for (int i = 0; i < 2; i++){
 					limitSprite[i] = spriteLayer.CreateSprite();
 					limitSprite[i].SetTexture(numberTexture);
@@ -916,7 +916,7 @@ namespace Pritalor
 				restBordSprite.SetPosition(-0.15f, -0.85f);
 				restBordSprite.SetPriority(800);
 
-				pos = new Vector2(0.120000005f, -0.915f);
+				pos = new Vector2(0.12f, -0.915f);
 				for (int i = 0; i < 2; i++){
 					restSprite[i] = spriteLayer.CreateSprite();
 					restSprite[i].SetTexture(timerNumberTexture);
