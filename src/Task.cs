@@ -338,18 +338,18 @@ public class Task {
 	//-----------------------
 	// タスク生成(ID付き)
 	//-----------------------
-	public Task		CreateTask( string naem, int priority = LOW ) {
+	public Task		CreateTask( string name, int priority = LOW ) {
 		Task task = this.CreateTask( priority );
-		task.SetTaskID( naem );
+		task.SetTaskID( name );
 		return( task );
 	}
 
 	//-----------------------
 	// タスク生成(ID・プロセス付き)
 	//-----------------------
-	public Task		CreateTask( string naem, Process proc, int priority = LOW ) {
+	public Task		CreateTask( string name, Process proc, int priority = LOW ) {
 		Task task = this.CreateTask( priority );
-		task.SetTaskID( naem);
+		task.SetTaskID( name);
 		task.SetProcess( proc );
 		return( task );
 	}
@@ -387,18 +387,18 @@ public class Task {
 	//-----------------------
 	// タスク生成(ID付き)
 	//-----------------------
-	public T		CreateTask<T>( string naem, int priority = LOW ) where T : Task, new() {
+	public T		CreateTask<T>( string name, int priority = LOW ) where T : Task, new() {
 		T task = this.CreateTask<T>( priority );
-		task.SetTaskID( naem );
+		task.SetTaskID( name );
 		return( task );
 	}
 
 	//-----------------------
 	// タスク生成(ID・プロセス付き)
 	//-----------------------
-	public T		CreateTask<T>( string naem, Process proc, int priority = LOW ) where T : Task, new() {
+	public T		CreateTask<T>( string name, Process proc, int priority = LOW ) where T : Task, new() {
 		T task = this.CreateTask<T>( priority );
-		task.SetTaskID( naem);
+		task.SetTaskID( name);
 		task.SetProcess( proc );
 		return( task );
 	}
@@ -700,18 +700,18 @@ public class Task {
 	//-----------------------
 	// イベント創成(ID付き)
 	//-----------------------
-	public Task		CreateEvent( Event ev, string naem ) {
+	public Task		CreateEvent( Event ev, string name ) {
 		Task task = this.CreateEvent( ev );
-		task.SetTaskID( naem );
+		task.SetTaskID( name );
 		return( task );
 	}
 
 	//-----------------------
 	// イベント創成(ID・プロセス付き)
 	//-----------------------
-	public Task		CreateEvent( Event ev, string naem, Process proc ) {
+	public Task		CreateEvent( Event ev, string name, Process proc ) {
 		Task task = this.CreateEvent( ev );
-		task.SetTaskID( naem);
+		task.SetTaskID( name);
 		task.SetProcess( proc );
 		return( task );
 	}
