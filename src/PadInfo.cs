@@ -56,7 +56,7 @@ namespace Pritalor
 		{
 			// Pressed means held this frame. ButtonsDown and ButtonsUp below cover only the frame
 			// of the change.
-			return ((uint)Input.GetPadData().Buttons & (uint)button) != 0;
+			return (Input.GetPadData().Buttons & button) != 0;
 		}
 
 		/// <summary>
@@ -66,7 +66,7 @@ namespace Pritalor
 		/// <returns>true：押されている　false：押されていない</returns>
 		public bool IsTrigger(GamePadButtons button)
 		{
-			return ((uint)Input.GetPadData().ButtonsDown & (uint)button) != 0;
+			return (Input.GetPadData().ButtonsDown & button) != 0;
 		}
 
 		/// <summary>
@@ -76,7 +76,7 @@ namespace Pritalor
 		/// <returns>true：放された　false：放されていない</returns>
 		public bool IsRelease(GamePadButtons button)
 		{
-			return ((uint)Input.GetPadData().ButtonsUp & (uint)button) != 0;
+			return (Input.GetPadData().ButtonsUp & button) != 0;
 		}
 
 		/// <summary>
@@ -117,7 +117,7 @@ namespace Pritalor
 		public bool IsKeyRepeate(GamePadButtons button)
 		{
 			if (keyRepeat == null || !Input.IsKeyEnable()) return false;
-			return ((uint)keyRepeat.GetKeyRepeat() & (uint)button) != 0;
+			return (keyRepeat.GetKeyRepeat() & button) != 0;
 		}
 
 		public bool IsEnter()
@@ -146,7 +146,7 @@ namespace Pritalor
 			// キーリピート
 			private GamePadButtons keyRepeat;
 			// 入力保存
-			private GamePadButtons keyRepeatIuput;
+			private GamePadButtons keyRepeatInput;
 			// リピートのステップ
 			private int keyRepeatStep;
 			// リピートのカウント
@@ -176,8 +176,8 @@ namespace Pritalor
 					repeatInfo = repeat;
 				}
 				keyRepeatKey = buttons;
-				keyRepeat = (GamePadButtons)0;
-				keyRepeatIuput = (GamePadButtons)0;
+				keyRepeat = 0;
+				keyRepeatInput = 0;
 				keyRepeatStep = 0;
 				keyRepeatCount = 0;
 				keyRepeatTimer = 0;
@@ -216,14 +216,14 @@ namespace Pritalor
 
 				// Any change to the held buttons, including releasing all of them, restarts the
 				// sequence and reports the new buttons at once.
-				if (n == 0 || keyRepeatIuput != n) {
+				if (n == 0 || keyRepeatInput != n) {
 					keyRepeat = n;
-					keyRepeatIuput = n;
+					keyRepeatInput = n;
 					keyRepeatStep = 0;
 					keyRepeatCount = 0;
 					keyRepeatTimer = 0;
 
-				} else if (keyRepeatIuput == n) {
+				} else if (keyRepeatInput == n) {
 					int step = keyRepeatStep;
 					// キーリピートタイマー加算
 					keyRepeatTimer += Environ.GetSecPerFrame(1);
@@ -257,7 +257,7 @@ namespace Pritalor
 				if (repeatInfo == null) return;
 				GamePadButtons n = Input.GetPadData().Buttons;
 
-				if (keyRepeatIuput == n) {
+				if (keyRepeatInput == n) {
 					// キーリピートタイマー加算
 					keyRepeatTimer += Environ.GetSecPerFrame(1);
 				}

@@ -154,7 +154,7 @@ namespace Pritalor
 			TextureInfo = tex;
 			// The quad size equals one tile in pixels, using integer division: a 256x128 texture
 			// split 4x2 gives a quad of 64x64.
-			Quad.S = new Vector2((float)(tex.Texture.Width / tex.NumTiles.X), (float)(tex.Texture.Height / tex.NumTiles.Y));
+			Quad.S = new Vector2(tex.Texture.Width / tex.NumTiles.X, tex.Texture.Height / tex.NumTiles.Y);
 			// Reapplies the stored pattern so a pattern set before any texture existed maps onto
 			// the new tile grid.
 			SetPattern(spritePattern);
@@ -167,7 +167,7 @@ namespace Pritalor
 		public void SetTexture(TextureInfo texture)
 		{
 			TextureInfo = texture;
-			Quad.S = new Vector2((float)(texture.Texture.Width / texture.NumTiles.X), (float)(texture.Texture.Height / texture.NumTiles.Y));
+			Quad.S = new Vector2(texture.Texture.Width / texture.NumTiles.X, texture.Texture.Height / texture.NumTiles.Y);
 			SetPattern(spritePattern);
 		}
 
