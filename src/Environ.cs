@@ -581,16 +581,14 @@ namespace Pritalor
 		{
 			Info	i = SearchInfo(grp, name);
 			if (i == null) {	// 見つからなかったら初期化できない型の場合はとりあえず空を作って返す
-				T info = new T();
-				return info;
+				return new T();
 			} else return (T) (i.info);
 		}
 		public static T GetInfo<T>(string name) where T: new()
 		{
 			Info	i = SearchInfo(defaultInfoGroup, name);
 			if (i == null) {	// 見つからなかったら初期化できない型の場合はとりあえず空を作って返す
-				T info = new T();
-				return info;
+				return new T();
 			} else return (T) (i.info);
 		}
 		/// <summary>
@@ -601,16 +599,14 @@ namespace Pritalor
 		{
 			Info	i = SearchInfo(grp, name);
 			if (i == null) {	// 見つからなかったら初期化できない型の場合はとりあえず空を作って返す
-				T[] info = new T[0];
-				return info;
+				return new T[0];
 			} else return (T[]) (i.info);
 		}
 		public static T[] GetInfoList<T>(string name) where T: new()
 		{
 			Info	i = SearchInfo(defaultInfoGroup, name);
 			if (i == null) {	// 見つからなかったら初期化できない型の場合はとりあえず空を作って返す
-				T[] info = new T[0];
-				return info;
+				return new T[0];
 			} else return (T[]) (i.info);
 		}
 		// 情報保存

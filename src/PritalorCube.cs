@@ -876,8 +876,7 @@ namespace Pritalor
 		}
 		//---------------------------------------------------------------------------
 		public bool IsSpecialNumber(int num) {
-			bool stat = specialNumber[num];
-			return stat;
+			return specialNumber[num];
 		}
 		//---------------------------------------------------------------------------
 		public bool IsGameOver() {
@@ -980,8 +979,7 @@ namespace Pritalor
 					type = 1;
 				}
 			}
-			CubeInfo cube = AssigenCube(GetCubeNumber(PuzzleScene.MAX_CUBE), 0, type);
-			return cube;
+			return AssigenCube(GetCubeNumber(PuzzleScene.MAX_CUBE), 0, type);
 		}
 
 	}
