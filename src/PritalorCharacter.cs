@@ -546,7 +546,7 @@ namespace Pritalor
             {
                 // Reset to the standing pose with the overlay hidden. Then the idle cycle starts
                 // on the next frame.
-                case (CharacterAoyamaStatus.INIT):
+                case CharacterAoyamaStatus.INIT:
                     this.waitMotion = true;
                     this.aoyamaSprite.SetPosition(AOYAMA_OFFSET_X + 0.0f, AOYAMA_OFFSET_Y + 0.0f);
                     this.aoyamaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
@@ -554,7 +554,7 @@ namespace Pritalor
                     task.SetStatus((int)CharacterAoyamaStatus.STAND);
                     break;
 
-                case (CharacterAoyamaStatus.STAND):
+                case CharacterAoyamaStatus.STAND:
                     // 待機
                     if (task.GetCounter() == 0)
                     {
@@ -669,7 +669,7 @@ namespace Pritalor
 
                     break;
 
-                case (CharacterAoyamaStatus.WAIT_MOTION):
+                case CharacterAoyamaStatus.WAIT_MOTION:
                     if (task.GetCounter() == 0)
                     {
                         string[] voice = new string[] { "GM_voice06_A", "GM_voice07_A" };
@@ -728,7 +728,7 @@ namespace Pritalor
                         task.SetStatus((int)CharacterAoyamaStatus.OPERATION);
                     }
                     break;
-                case (CharacterAoyamaStatus.PLEASED):
+                case CharacterAoyamaStatus.PLEASED:
                     // The CLEAR bit (the same bit that routes here from the top of this method) selects
                     // a different voice and clears aoyamaNext. In that case the last pose holds
                     // until another status replaces it.
@@ -783,7 +783,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAoyamaStatus.PLEASED2):
+                case CharacterAoyamaStatus.PLEASED2:
                     if (task.GetCounter() == 0)
                     {
                         // Chooses the voice by the bit that caused the reaction: ALL_DELETE, then AHST.
@@ -895,7 +895,7 @@ namespace Pritalor
 
                 // Nothing in DOWN leaves this status. The pose holds until something outside this
                 // case changes the task, such as InitCharacter.
-                case (CharacterAoyamaStatus.DOWN):
+                case CharacterAoyamaStatus.DOWN:
                     if (task.GetCounter() == 0)
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[21]);
@@ -937,7 +937,7 @@ namespace Pritalor
 
                 // Like DOWN, this status has no exit of its own. The voice waits 0.2 seconds, and
                 // akasakaDown chooses between two clips.
-                case (CharacterAoyamaStatus.DOWN2):
+                case CharacterAoyamaStatus.DOWN2:
                     if (task.GetCounter() == 0)
                     {
                         this.aoyamaSprite.SetTexture(this.aoyamaTexture[22]);
@@ -988,7 +988,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAoyamaStatus.OPERATION):
+                case CharacterAoyamaStatus.OPERATION:
                     // Within 3 frames of the end of the current sheet, the pose is refreshed from
                     // the current input bits. Repeated input therefore keeps the operation
                     // animation going.
@@ -1073,7 +1073,7 @@ namespace Pritalor
 
             switch ((CharacterAkasakaStatus)task.GetStatus())
             {
-                case (CharacterAkasakaStatus.INIT):
+                case CharacterAkasakaStatus.INIT:
                     this.waitMotion = true;
                     this.akasakaSprite.SetPosition(AKASAKA_OFFSET_X + 0.0f, AKASAKA_OFFSET_Y + 0.0f);
                     this.akasakaSprite.SetFrame(0.0f, PuzzleScene.AXIS_X);
@@ -1082,7 +1082,7 @@ namespace Pritalor
                     task.SetNextStatus();
                     break;
 
-                case (CharacterAkasakaStatus.STAND):
+                case CharacterAkasakaStatus.STAND:
                     // 待機
                     if (task.GetCounter() == 0)
                     {
@@ -1122,7 +1122,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAkasakaStatus.WAIT_MOTION):
+                case CharacterAkasakaStatus.WAIT_MOTION:
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[3]);
@@ -1192,7 +1192,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAkasakaStatus.WAIT_MOTION2):
+                case CharacterAkasakaStatus.WAIT_MOTION2:
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[4]);
@@ -1219,7 +1219,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAkasakaStatus.WAIT_MOTION3):
+                case CharacterAkasakaStatus.WAIT_MOTION3:
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[5]);
@@ -1244,7 +1244,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAkasakaStatus.WAIT_MOTION4):
+                case CharacterAkasakaStatus.WAIT_MOTION4:
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[6]);
@@ -1268,7 +1268,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAkasakaStatus.INHALE):
+                case CharacterAkasakaStatus.INHALE:
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[7]);
@@ -1306,7 +1306,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAkasakaStatus.INHALE2):
+                case CharacterAkasakaStatus.INHALE2:
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[8]);
@@ -1391,7 +1391,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAkasakaStatus.INHALE3):
+                case CharacterAkasakaStatus.INHALE3:
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[10]);
@@ -1479,7 +1479,7 @@ namespace Pritalor
                     }
                     break;
 
-                case (CharacterAkasakaStatus.STRESS):
+                case CharacterAkasakaStatus.STRESS:
                     if (task.GetCounter() == 0)
                     {
                         this.pritalorPlayer.PlayVoice(0, "GM_voice24_B");
@@ -1506,7 +1506,7 @@ namespace Pritalor
 
                 // Has no exit of its own. It holds on frame 2 until the task is reset from outside
                 // this case.
-                case (CharacterAkasakaStatus.DOWN):
+                case CharacterAkasakaStatus.DOWN:
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[14]);
@@ -1528,7 +1528,7 @@ namespace Pritalor
                 // The sequence is: the body falls to frame 2, slowly reaches frame 3, then frame
                 // 4. The overlay then fades in, and a voice plays after 1.5 seconds. After that,
                 // the overlay loops frames 3–5 until the task is reset from outside this case.
-                case (CharacterAkasakaStatus.DOWN2):
+                case CharacterAkasakaStatus.DOWN2:
                     if (task.GetCounter() == 0)
                     {
                         this.akasakaSprite.SetTexture(this.akasakaTexture[14]);
@@ -1615,7 +1615,7 @@ namespace Pritalor
         {
             // Takes the first empty ball slot. If the pool has no free sprite, the ball is dropped
             // and the slot stays empty. The loop ends after that first empty slot either way.
-            for (int i = 0; i < PritalorCharacter.SPRITE_LIST_NUM; i++)
+            for (int i = 0; i < SPRITE_LIST_NUM; i++)
             {
                 if (this.energyBallSprite[i] == null)
                 {
@@ -1646,7 +1646,7 @@ namespace Pritalor
         // エネルギー玉表示（移動）
         private void DispEnergyBall()
         {
-            for (int i = 0; i < PritalorCharacter.SPRITE_LIST_NUM; i++)
+            for (int i = 0; i < SPRITE_LIST_NUM; i++)
             {
                 Sprite sprite = this.energyBallSprite[i];
                 if (sprite == null)
@@ -1695,7 +1695,7 @@ namespace Pritalor
         // ブラウンエネルギー有無チェック
         private bool IsEnergyBall()
         {
-            for (int i = 0; i < PritalorCharacter.SPRITE_LIST_NUM; i++)
+            for (int i = 0; i < SPRITE_LIST_NUM; i++)
             {
                 if (this.energyBallSprite[i] != null)
                 {
