@@ -812,7 +812,7 @@ public class Task {
 	private void	InitTaskPointerProc( int mode ) {
 		TaskProcess	proc = taskProc[procPointer];
 
-		proc.status = 0;
+		proc.status = INIT;
 		proc.timer = 0.0f;
 		proc.counter = 0;
 		proc.obj = null;
